@@ -436,7 +436,7 @@ public class AdmobManager : MonoBehaviour {
 		yield return new WaitForSeconds(0.1f);
 
 		if(GameData.currScene == PublicEnums.SCENESTATE.GameScene) {
-			if(StageManager.GetInstance()._stageState != PublicEnums.STAGESTATE.End && StageManager.GetInstance()._stageState != PublicEnums.STAGESTATE.Pause) {
+			if(StageManager.GetInstance()._stageState != PublicEnums.STAGESTATE.End) {
                 if (!isShowIAP) {
 					StageManager.GetInstance().PauseGame(false);	
 				}	            

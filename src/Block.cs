@@ -247,7 +247,7 @@ public class Block : MonoBehaviour
 			float xMove = _dropPositions[index].x - transform.localPosition.x;	
 
 			// 아래로 낙하
-			if (BoardController.GetInstance().gameMode == PublicEnums.GAMEMODE.Normal)
+			if (BoardController.GetInstance().gameMode == PublicEnums.GAMEMODE.BlockDown)
 			{
 				// The fall speed grows with the distance left. For example, 100 units above the
 				// target gives -500 - 500 = -1000 units per second, and the speed drops toward
@@ -301,7 +301,7 @@ public class Block : MonoBehaviour
 			}
 
 			// 마지막에 도착했다면
-			if (((BoardController.GetInstance().gameMode == PublicEnums.GAMEMODE.Normal && transform.localPosition.y <= _dropPositions[index].y) ||
+			if (((BoardController.GetInstance().gameMode == PublicEnums.GAMEMODE.BlockDown && transform.localPosition.y <= _dropPositions[index].y) ||
 			    (BoardController.GetInstance().gameMode == PublicEnums.GAMEMODE.BlockUp && transform.localPosition.y >= _dropPositions[index].y)))
             {
                 // 보드의 나이트 타입이면 나이트 칼라로 변경
@@ -331,7 +331,7 @@ public class Block : MonoBehaviour
             }
 
             // 보드 윗쪽
-            if (BoardController.GetInstance().gameMode == PublicEnums.GAMEMODE.Normal)
+            if (BoardController.GetInstance().gameMode == PublicEnums.GAMEMODE.BlockDown)
             {
                 // While dropping in from above the board, the image stays hidden until the block
                 // crosses the top edge, so it does not draw outside the board.
@@ -365,7 +365,7 @@ public class Block : MonoBehaviour
         }
         else if(_isDrop)
         {
-            if (BoardController.GetInstance().gameMode == PublicEnums.GAMEMODE.Normal)
+            if (BoardController.GetInstance().gameMode == PublicEnums.GAMEMODE.BlockDown)
             {
                 float maxY = BoardController.GetInstance().GetMaxY();
 
@@ -960,7 +960,7 @@ public class Block : MonoBehaviour
             }
 			// 마지막엔 파괴
 			else if (_stackPoint >= 4 && 
-			         StageManager.GetInstance().GetState () != PublicEnums.STAGESTATE.Init)
+			         StageManager.GetInstance().GetState () != PublicEnums.STAGESTATE.SetBoard)
 			{
                 _subImage.enabled = false;
                 isClear = true;
@@ -1048,7 +1048,7 @@ public class Block : MonoBehaviour
 		// 구름블럭 쌓기 초기화 들어가는 경우 보드만 초기화
         if (_blockType == PublicEnums.BLOCKTYPE.Cloud)
         {
-			if(StageManager.GetInstance()._stageState != PublicEnums.STAGESTATE.Init)
+			if(StageManager.GetInstance()._stageState != PublicEnums.STAGESTATE.SetBoard)
 			{
 	            AudioManager.GetSharedInstance().PlaySimpleSound("Sounds/SFX/BAP_GAME_WhiteCloud", 1.0f, false);
 	            EffectManager.GetInstance().ActiveCloudPopFx(GetPosition());
@@ -1078,7 +1078,7 @@ public class Block : MonoBehaviour
 		// 공기방울 블록 처리
 		else if (_subType == PublicEnums.BLOCKTYPE.AirBubble)
         {
-			if(StageManager.GetInstance()._stageState != PublicEnums.STAGESTATE.Init)
+			if(StageManager.GetInstance()._stageState != PublicEnums.STAGESTATE.SetBoard)
 			{
                 AudioManager.GetSharedInstance().PlaySimpleSound("Sounds/SFX/BAP_GAME_Bubble", 1.0f, false);
                 EffectManager.GetInstance().ActiveBubblePopFx(GetPosition());
@@ -1109,7 +1109,7 @@ public class Block : MonoBehaviour
         // 검은 구름 블록 처리
         else if (_subType == PublicEnums.BLOCKTYPE.DarkCloud)
         {
-            if (StageManager.GetInstance()._stageState != PublicEnums.STAGESTATE.Init)
+            if (StageManager.GetInstance()._stageState != PublicEnums.STAGESTATE.SetBoard)
             {
                 AudioManager.GetSharedInstance().PlaySimpleSound("Sounds/SFX/BAP_GAME_DcloudDead (2)", 1.0f, false);
                 EffectManager.GetInstance().ActiveDarkCloudPopFx(GetPosition());

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Spine.Unity;
-using DG.Tweening;
 
 public class Board : MonoBehaviour {
 
@@ -111,7 +110,7 @@ public class Board : MonoBehaviour {
 
 			// During Ready the night sky is part of the initial layout, so it adds no mission
 			// progress.
-			if (StageManager.GetInstance ().GetState () != PublicEnums.STAGESTATE.Ready)
+			if (StageManager.GetInstance ().GetState () != PublicEnums.STAGESTATE.SetBoard)
 			{
 				if (StageManager.GetInstance ().IsMissionType (PublicEnums.MISSIONTYPE.NightSky)) {
 					StageManager.GetInstance ().UpdateMission (PublicEnums.MISSIONTYPE.NightSky, 1, true);
@@ -162,7 +161,7 @@ public class Board : MonoBehaviour {
 				bool isMissionAnimation = false;
 
 				// min max 스코어 체크
-				if (stageState != PublicEnums.STAGESTATE.Ready && stageState != PublicEnums.STAGESTATE.Shuffle)
+				if (stageState != PublicEnums.STAGESTATE.SetBoard && stageState != PublicEnums.STAGESTATE.Shuffle)
 				{
 					// A point value of 0 counts as 1, so a plain block still compares against
 					// _maxStackSize.

@@ -1628,7 +1628,7 @@ public IEnumerator GuideMatching() {
 			if (dist_block_idx.x >= 0) {
 				reval_index = dist_block_idx;
 				boards[(int)dist_block_idx.x, (int)dist_block_idx.y].GetBlock().ActiveAroundAdd();
-				boards[(int)dist_block_idx.x, (int)dist_block_idx.y].GetBlock().OnEffect();
+				boards[(int)dist_block_idx.x, (int)dist_block_idx.y].GetBlock().OnEffect(true);
 				isBreak = true;
 			}
 			
@@ -2282,7 +2282,7 @@ public IEnumerator GuideMatching() {
 	/// again. Does nothing while an item is selected.
 	/// </summary>
 	public void OnShowAvailableBlocks(bool isReset) {
-		if (StageManager.GetInstance()._itemType != PublicEnums.ITEMTYPE.None) {
+		if (StageManager.GetInstance()._itemType != PublicEnums.ITEMTYPE.Empty) {
 			return;
 		}
 		

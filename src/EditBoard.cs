@@ -31,7 +31,7 @@ public class EditBoard : MonoBehaviour
 	#region Public Methods
 	public void ChangeType(){
 		EditController.EDITERSTATE state = EditController.GetInstance().state;
-		if( state == EditController.EDITERSTATE.NONE )
+		if( state == EditController.EDITERSTATE.BoardEdit )
 		{
 			_boardTypeInput.gameObject.SetActive( false );
 			_blockTypeInput.gameObject.SetActive( false );
@@ -49,7 +49,7 @@ public class EditBoard : MonoBehaviour
 	private void OnOffBoard(){
         Debug.Log(gameObject.name);
 		EditController.EDITERSTATE state = EditController.GetInstance().state;
-		if( state == EditController.EDITERSTATE.NONE ){
+		if( state == EditController.EDITERSTATE.BoardEdit ){
 			board.SetActive( !board.activeSelf );
 		}
 	}

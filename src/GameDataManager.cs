@@ -552,7 +552,7 @@ public class GameDataManager : MonoBehaviour
         if (stageIdx < _mainMissionData.Count)
         {
             var type = _mainMissionData[stageIdx];
-            if (type == PublicEnums.MISSIONTYPE.Basic ||
+            if (type == PublicEnums.MISSIONTYPE.Blue ||
                 type == PublicEnums.MISSIONTYPE.Green ||
                 type == PublicEnums.MISSIONTYPE.Pink ||
                 type == PublicEnums.MISSIONTYPE.Red ||

@@ -551,7 +551,7 @@ public class LineController : MonoBehaviour
 		// blocks.
 		ResetLines();
 
-		if (BoardController.GetInstance().gameMode == PublicEnums.MODE.STANDARD)
+		if (BoardController.GetInstance().gameMode == PublicEnums.GAMEMODE.BlockDown)
 		{
 			StartCoroutine(BoardController.GetInstance().ProcessDrop(false, false, true, spawnValue));
 		}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
 using UnityEngine.Purchasing;
 
 // A chapter has 80 stages

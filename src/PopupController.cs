@@ -1,13 +1,12 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Security.Cryptography;
-using NSerialization;
 using MinimalJson;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using PublicEnums;
+using static PublicEnums;
 
 
 public class PopupController : MonoBehaviour

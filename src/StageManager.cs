@@ -1409,7 +1409,7 @@ public class StageManager : MonoBehaviour
                 {
                     PopupController.GetSharedInstance().CloseButton();
 
-                    if(BoardController.GetInstance().gameMode == PublicEnums.GAMEMODE.Basic)
+                    if(BoardController.GetInstance().gameMode == PublicEnums.GAMEMODE.BlockDown)
                     {
                         StartCoroutine(BoardController.GetInstance().ProcessDrop());
                     }
@@ -1448,7 +1448,7 @@ public class StageManager : MonoBehaviour
                     BoardController.GetInstance().UpgradeBlock(-1, (int)block.GetIdx().y, PublicEnums.BLOCKTYPE.Empty, false);
                     StageManager.GetInstance().SetState(PublicEnums.STAGESTATE.CheckMatching);
 
-                    if(BoardController.GetInstance().gameMode == PublicEnums.GAMEMODE.Basic)
+                    if(BoardController.GetInstance().gameMode == PublicEnums.GAMEMODE.BlockDown)
                     {
                         StartCoroutine(BoardController.GetInstance().ProcessDrop(false, false, true));
                     }
@@ -1492,7 +1492,7 @@ public class StageManager : MonoBehaviour
                     BoardController.GetInstance().PaintBlock((int)block.GetIdx().x, -1, blockType);
                     StageManager.GetInstance().SetState(PublicEnums.STAGESTATE.CheckMatching);
 
-                    if(BoardController.GetInstance().gameMode == PublicEnums.GAMEMODE.Basic)
+                    if(BoardController.GetInstance().gameMode == PublicEnums.GAMEMODE.BlockDown)
                     {
                         StartCoroutine(BoardController.GetInstance().ProcessDrop(false, false, true));
                     }

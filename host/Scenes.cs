@@ -1,0 +1,94 @@
+// The host's scene table: what each scene the game loads holds in place of the Unity scene file.
+// Only the root objects that carry the project's scene components, the inspector fields they
+// need, and the few placeholder states the code relies on; everything else the code looks up is
+// a blank placeholder that the engine stand-in makes on first use. Art is blank.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+public static class Scenes
+{
+	/// <summary>The project's scene-held components that GetComponent adds on a placeholder.</summary>
+	public static readonly HashSet<Type> PlaceholderComponents = new HashSet<Type> {
+		typeof(TextLocalizationController), typeof(StagePageUIController),
+		typeof(SnapScrollRectController), typeof(StageButtonController)
+	};
+
+	static readonly Dictionary<string, Action> _table = new Dictionary<string, Action> {
+		{ "CIScene", () => Root("CIScene").AddComponent<CIScene>() },
+		{ "NewMenuScene", BuildMenu },
+	};
+
+	/// <summary>Builds the named scene; the engine runs its Awakes once it is all built.</summary>
+	public static void Build(string name)
+	{
+		_table[name]();
+	}
+
+	static GameObject Root(string name)
+	{
+		GameObject go = new GameObject(name);
+		go.isPlaceholder = true;
+		return go;
+	}
+
+	/// <summary>The object at PATH under PARENT; the stand-in makes it (blank, active) where
+	/// missing.</summary>
+	static GameObject Child(GameObject parent, string path)
+	{
+		return parent.transform.Find(path).gameObject;
+	}
+
+	/// <summary>Fills every sprite field of a SpriteSwap with blank sprites named after the field,
+	/// arrays long enough for every index the code uses.</summary>
+	static SpriteSwap Sprites(GameObject go)
+	{
+		SpriteSwap swap = go.AddComponent<SpriteSwap>();
+		foreach (FieldInfo field in typeof(SpriteSwap).GetFields())
+		{
+			if (field.FieldType == typeof(Sprite))
+				field.SetValue(swap, Blank(field.Name));
+			else
+			{
+				Sprite[] sprites = new Sprite[10];
+				for (int i = 0; i < sprites.Length; i++)
+					sprites[i] = Blank(field.Name + i);
+				field.SetValue(swap, sprites);
+			}
+		}
+		return swap;
+	}
+
+	static Sprite Blank(string name)
+	{
+		Sprite sprite = new Sprite();
+		sprite.name = name;
+		return sprite;
+	}
+
+	static void OffScreen(GameObject go)
+	{
+		((RectTransform)go.transform).anchoredPosition = new Vector2(5000f, 0f);
+	}
+
+	static void BuildMenu()
+	{
+		GameObject menu = Root("MenuSceneUI");
+		menu.AddComponent<MenuSceneUIController>();
+		Child(menu, "StageUIAnchor").AddComponent<StageUIController>();
+		Sprites(Child(menu, "StageUIAnchor"));
+		Sprites(Child(menu, "PackUI/Theme_Artwork_0"));
+		OffScreen(Child(Root("LoadingUI"), "LoadingImage"));
+
+		GameObject popups = Root("PopupUI");
+		foreach (string name in new[] { "ShopUI", "Popup_OK", "SettingUI", "Setting_Apple_UI", "Terms_ENGLISH_CHECK",
+			"Terms_KOREAN_CHECK", "HelpUI", "NoticeUI", "Setting_Launguage" })
+			Child(popups, name);
+
+		GameObject background = Root("MenuBackground");
+		MenuBackgroundController backgroundController = background.AddComponent<MenuBackgroundController>();
+		backgroundController._actCtrls = new GameObject[] { Child(background, "Act0"), Child(background, "Act1"), Child(background, "Act2") };
+		backgroundController._curtainCtrls = new CurtainController[0];
+	}
+}

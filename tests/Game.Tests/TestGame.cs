@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts the game as the program does, on a fresh save folder, with the game's static
+/// state as a new process would have it.</summary>
+public static class TestGame
+{
+	public static readonly string ProjectRoot = FindProjectRoot();
+
+	public static string NewSaveFolder()
+	{
+		return Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+	}
+
+	/// <summary>The host, unpaced, after the start-up scene has run for the given time.</summary>
+	public static GameHost Start(string saveFolder = null, double seconds = 3)
+	{
+		RestartProcess(saveFolder ?? NewSaveFolder());
+		GameHost host = new GameHost(ProjectRoot, Application.persistentDataPath, false);
+		host.Output = TextWriter.Null;
+		host.Start();
+		host.Wait(seconds);
+		return host;
+	}
+
+	/// <summary>An engine restart: every object gone, PlayerPrefs read again from the save folder,
+	/// and the game's statics back to their initial values.</summary>
+	public static void RestartProcess(string saveFolder)
+	{
+		Player.Reset();
+		Player.ProjectRoot = ProjectRoot;
+		Application.persistentDataPath = saveFolder;
+		foreach (Type type in typeof(GameData).Assembly.GetTypes())
+		{
+			if (type.ContainsGenericParameters)
+				continue;
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (!field.IsLiteral && !field.IsInitOnly)
+					field.SetValue(null, null);
+			// The static constructor is called again through its code pointer: reflection would
+			// skip a type already initialized.
+			if (type.TypeInitializer != null)
+				unsafe { ((delegate*<void>)type.TypeInitializer.MethodHandle.GetFunctionPointer())(); }
+		}
+	}
+
+	static string FindProjectRoot()
+	{
+		string dir = AppContext.BaseDirectory;
+		while (!Directory.Exists(Path.Combine(dir, "Assets")))
+			dir = Path.GetDirectoryName(dir);
+		return dir;
+	}
+}
