@@ -230,7 +230,7 @@ public class GameHost
 		EventTrigger trigger = Has<EventTrigger>(go);
 		if (button != null)
 		{
-			if (button.interactable)
+			if (button.enabled && button.interactable)
 				button.onClick.Invoke();
 			else
 				Output.WriteLine(path + " is not interactable");
@@ -295,9 +295,11 @@ public class GameHost
 		Fire(blocks[blocks.Count - 1], EventTriggerType.PointerUp, null);
 	}
 
-	/// <summary>A swipe over PATH by DX, DY: the drag handlers on it hear begin, drag and end.</summary>
+	/// <summary>A swipe over PATH by DX, DY over ten frames: the drag handlers on it hear begin,
+	/// each move and end.</summary>
 	void Swipe(string path, float dx, float dy)
 	{
+		const int Steps = 10;
 		GameObject go = Resolve(path);
 		if (go == null)
 		{
@@ -305,14 +307,17 @@ public class GameHost
 			return;
 		}
 		PointerEventData data = new PointerEventData();
-		data.delta = new Vector2(dx, dy);
+		data.delta = new Vector2(dx / Steps, dy / Steps);
 		foreach (Component c in go.GetComponents<Component>())
 			if (c is IBeginDragHandler)
 				((IBeginDragHandler)c).OnBeginDrag(data);
-		RunFrames(1);
-		foreach (Component c in go.GetComponents<Component>())
-			if (c is IDragHandler)
-				((IDragHandler)c).OnDrag(data);
+		for (int i = 0; i < Steps; i++)
+		{
+			RunFrames(1);
+			foreach (Component c in go.GetComponents<Component>())
+				if (c is IDragHandler)
+					((IDragHandler)c).OnDrag(data);
+		}
 		RunFrames(1);
 		foreach (Component c in go.GetComponents<Component>())
 			if (c is IEndDragHandler)
@@ -353,7 +358,7 @@ public class GameHost
 			text.Append(" [").Append(image.sprite.name).Append(']');
 		Button button = Has<Button>(t.gameObject);
 		if (button != null)
-			text.Append(button.interactable ? " (button)" : " (button, off)");
+			text.Append(button.enabled && button.interactable ? " (button)" : " (button, off)");
 		Toggle toggle = Has<Toggle>(t.gameObject);
 		if (toggle != null)
 			text.Append(toggle.isOn ? " (on)" : " (off)");

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class Scenes
 {
@@ -76,8 +77,16 @@ public static class Scenes
 	{
 		GameObject menu = Root("MenuSceneUI");
 		menu.AddComponent<MenuSceneUIController>();
-		Child(menu, "StageUIAnchor").AddComponent<StageUIController>();
-		Sprites(Child(menu, "StageUIAnchor"));
+		GameObject stageUI = Child(menu, "StageUIAnchor");
+		stageUI.AddComponent<StageUIController>();
+		Sprites(stageUI);
+		GameObject page = Child(stageUI, "ScrollViewAnchor/StageSelectScrollView");
+		ScrollRect scroll = page.AddComponent<ScrollRect>();
+		scroll.viewport = (RectTransform)Child(page, "Viewport").transform;
+		scroll.viewport.sizeDelta = new Vector2(800f, 1000f);
+		scroll.content = (RectTransform)Child(page, "Viewport/Content").transform;
+		page.AddComponent<StagePageUIController>();
+		page.AddComponent<SnapScrollRectController>();
 		Sprites(Child(menu, "PackUI/Theme_Artwork_0"));
 		OffScreen(Child(Root("LoadingUI"), "LoadingImage"));
 
@@ -86,9 +95,40 @@ public static class Scenes
 			"Terms_KOREAN_CHECK", "HelpUI", "NoticeUI", "Setting_Launguage" })
 			Child(popups, name);
 
+		// Three acts follow the pages: each curtain's ActCenter crosses the middle of the screen
+		// halfway between two pages, as the stage anchor scrolls.
 		GameObject background = Root("MenuBackground");
 		MenuBackgroundController backgroundController = background.AddComponent<MenuBackgroundController>();
-		backgroundController._actCtrls = new GameObject[] { Child(background, "Act0"), Child(background, "Act1"), Child(background, "Act2") };
-		backgroundController._curtainCtrls = new CurtainController[0];
+		float pageWidth = StagePageWidth();
+		backgroundController._actCtrls = new GameObject[3];
+		backgroundController._curtainCtrls = new CurtainController[2];
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject act = Child(background, "Act" + i);
+			Child(act, "Layer0");
+			act.AddComponent<ActController>();
+			backgroundController._actCtrls[i] = act;
+			if (i == 0)
+				continue;
+			GameObject curtain = Child(background, "Curtain" + i);
+			Child(curtain, "ActCenter").transform.localPosition = new Vector3(pageWidth * (i - 0.5f), 0f, 0f);
+			CurtainController curtainController = curtain.AddComponent<CurtainController>();
+			curtainController._actIndex = i;
+			curtainController._moveAmount = 100f;
+			curtainController._stageAnchor = (RectTransform)Child(stageUI, "ScrollViewAnchor").transform;
+			backgroundController._curtainCtrls[i - 1] = curtainController;
+			BackgroundLayerController layer = Child(act, "Layer0").AddComponent<BackgroundLayerController>();
+			layer._actIndex = i;
+			layer._moveAmount = 0.5f;
+			layer._actCenterTransform = Child(curtain, "ActCenter").transform;
+		}
+	}
+
+	/// <summary>The page width StageUIController works out from the Canvas's reference resolution
+	/// and the screen.</summary>
+	static float StagePageWidth()
+	{
+		Vector2 reference = new CanvasScaler().referenceResolution;
+		return reference.x * (1f * Screen.width / Screen.height) / (reference.x / reference.y) * 1.5f;
 	}
 }

@@ -1441,6 +1441,8 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.UI
 {
+    using UnityEngine.EventSystems;
+
     public abstract class Graphic : MonoBehaviour
     {
         public Color color { get; set; } = Color.white;
@@ -1499,7 +1501,9 @@ namespace UnityEngine.UI
         public string text { get; set; } = "";
     }
 
-    public class ScrollRect : MonoBehaviour
+    /// <summary>A vertical scroll view: a drag moves the content within its height and reports
+    /// the normalized position (1 at the top), as it does once at start.</summary>
+    public class ScrollRect : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         public class ScrollRectEvent : UnityEvent<Vector2> { }
 
@@ -1507,6 +1511,25 @@ namespace UnityEngine.UI
         public RectTransform viewport { get; set; }
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
         public void StopMovement() { }
+
+        void Start() { Scroll(0f); }
+
+        public void OnBeginDrag(PointerEventData eventData) { }
+        public void OnEndDrag(PointerEventData eventData) { }
+
+        public void OnDrag(PointerEventData eventData)
+        {
+            if (enabled) Scroll(eventData.delta.y);
+        }
+
+        void Scroll(float dy)
+        {
+            if (content is null) return;
+            float range = Math.Max(0f, content.sizeDelta.y - (viewport is null ? 0f : viewport.rect.height));
+            float y = Math.Min(Math.Max(content.anchoredPosition.y + dy, 0f), range);
+            content.anchoredPosition = new Vector2(content.anchoredPosition.x, y);
+            onValueChanged.Invoke(new Vector2(0f, range > 0f ? 1f - y / range : 1f));
+        }
     }
 
     public class CanvasScaler : MonoBehaviour
