@@ -103,6 +103,8 @@ public class GameHost
 		if (words.Length == 0 || words[0].StartsWith("#"))
 			return true;
 		Output.WriteLine("> " + line.Trim());
+		// A path may hold spaces: it runs to the end of the line, or up to the numbers after it.
+		string rest = line.Trim().Substring(words[0].Length).Trim();
 		switch (words[0])
 		{
 			case "quit":
@@ -111,16 +113,16 @@ public class GameHost
 				Wait(double.Parse(words[1], CultureInfo.InvariantCulture));
 				return true;
 			case "show":
-				Output.Write(Show(words.Length > 1 ? words[1] : null));
+				Output.Write(Show(rest.Length > 0 ? rest : null));
 				return true;
 			case "click":
-				Click(Resolve(words[1]), words[1]);
+				Click(Resolve(rest), rest);
 				break;
 			case "type":
-				Type(words[1], line.Trim().Substring(line.Trim().IndexOf(words[1], 5) + words[1].Length).Trim());
+				Type(words[1], rest.Substring(words[1].Length).Trim());
 				break;
 			case "toggle":
-				Toggle toggle = Get<Toggle>(words[1]);
+				Toggle toggle = Get<Toggle>(rest);
 				if (toggle != null)
 					toggle.isOn = !toggle.isOn;
 				break;
@@ -131,7 +133,8 @@ public class GameHost
 				Drag(words);
 				break;
 			case "swipe":
-				Swipe(words[1], float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture));
+				Swipe(string.Join(" ", words, 1, words.Length - 3), float.Parse(words[words.Length - 2], CultureInfo.InvariantCulture),
+					float.Parse(words[words.Length - 1], CultureInfo.InvariantCulture));
 				break;
 			case "focus":
 				Player.Focus(false);
@@ -356,6 +359,8 @@ public class GameHost
 		Image image = Has<Image>(t.gameObject);
 		if (image != null && image.sprite != null && !string.IsNullOrEmpty(image.sprite.name))
 			text.Append(" [").Append(image.sprite.name).Append(']');
+		if (image != null && !image.enabled)
+			text.Append(" (image off)");
 		Button button = Has<Button>(t.gameObject);
 		if (button != null)
 			text.Append(button.enabled && button.interactable ? " (button)" : " (button, off)");

@@ -17,7 +17,7 @@ public static class Scenes
 	};
 
 	static readonly Dictionary<string, Action> _table = new Dictionary<string, Action> {
-		{ "CIScene", () => Root("CIScene").AddComponent<CIScene>() },
+		{ "CIScene", BuildStartUp },
 		{ "NewMenuScene", BuildMenu },
 	};
 
@@ -71,6 +71,15 @@ public static class Scenes
 	static void OffScreen(GameObject go)
 	{
 		((RectTransform)go.transform).anchoredPosition = new Vector2(5000f, 0f);
+	}
+
+	/// <summary>The start-up scene; its Korean terms popup's agree checks start unticked.</summary>
+	static void BuildStartUp()
+	{
+		Root("CIScene").AddComponent<CIScene>();
+		GameObject terms = Root("Terms_KOREAN");
+		foreach (string part in new[] { "PrivacyPolicy", "Terms of Service" })
+			Child(terms, "Popup/" + part + "/Button_Agree/Image_Check").AddComponent<Image>().enabled = false;
 	}
 
 	static void BuildMenu()

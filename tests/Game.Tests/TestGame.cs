@@ -28,6 +28,19 @@ public static class TestGame
 		return host;
 	}
 
+	/// <summary>Runs frames until the condition holds, for at most ten seconds of real time: a web
+	/// request (the unreachable servers) ends in real time, not in frames.</summary>
+	public static void RunUntil(GameHost host, Func<bool> condition)
+	{
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!condition() && clock.Elapsed.TotalSeconds < 10)
+		{
+			host.RunFrames(1);
+			System.Threading.Thread.Sleep(1);
+		}
+		Assert.True(condition(), "timed out");
+	}
+
 	/// <summary>An engine restart: every object gone, PlayerPrefs read again from the save folder,
 	/// and the game's statics back to their initial values.</summary>
 	public static void RestartProcess(string saveFolder)
