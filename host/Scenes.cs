@@ -8,7 +8,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
-public static class Scenes
+public static partial class Scenes
 {
 	/// <summary>The project's scene-held components that GetComponent adds on a placeholder.</summary>
 	public static readonly HashSet<Type> PlaceholderComponents = new HashSet<Type> {
@@ -19,7 +19,15 @@ public static class Scenes
 	static readonly Dictionary<string, Action> _table = new Dictionary<string, Action> {
 		{ "CIScene", BuildStartUp },
 		{ "NewMenuScene", BuildMenu },
+		{ "GameScene", BuildGame },
+		{ "EditerScene", BuildEditor },
 	};
+
+	static partial void BuildGameScene();
+	static partial void BuildEditorScene();
+
+	static void BuildGame() { BuildGameScene(); }
+	static void BuildEditor() { BuildEditorScene(); }
 
 	/// <summary>Builds the named scene; the engine runs its Awakes once it is all built.</summary>
 	public static void Build(string name)

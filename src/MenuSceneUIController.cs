@@ -197,6 +197,7 @@ public class MenuSceneUIController : MonoBehaviour {
 
 			GameData.prevScene = GameData.currScene;
 			GameData.currScene = PublicEnums.SCENESTATE.GameScene;
+			GameDataManager.GetSharedInstance().LoadStageData(GameData._selectedPackIndex, GameData._selectedStageIndex, ()=> {
 			AsyncOperation nextSceneLoadingOperation = SceneManager.LoadSceneAsync("GameScene");
 
 			Image loadingImage = GameObject.Find("LoadingImage").GetComponent<Image>();
@@ -204,6 +205,7 @@ public class MenuSceneUIController : MonoBehaviour {
 			loadingImage.color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
 
 			StartCoroutine(ProcessLoading(loadingImage, nextSceneLoadingOperation));
+			});
 		});
 		_startButton.onClick.AddListener(()=> {
 			AudioManager.GetSharedInstance().PlaySimpleSound("Sounds/UI_button", 0.85f, false);
