@@ -8,9 +8,7 @@ public class StartTests
 	[Fact]
 	public void FirstRunReachesTheMenu()
 	{
-		GameHost host = TestGame.Start();
-		TestGame.RunUntil(host, () => MenuSceneUIController._sharedInstance != null);
-		host.Wait(1);
+		GameHost host = TestGame.StartAtMenu();
 		Assert.Equal(1, PlayerPrefs.GetInt("IsAgreeTerms"));
 		Assert.Contains("StageIndexText \"1-1\"", host.Show("TopMenuUI"));
 	}

@@ -28,6 +28,15 @@ public static class TestGame
 		return host;
 	}
 
+	/// <summary>The host once the menu has started (its buttons are wired in Start).</summary>
+	public static GameHost StartAtMenu(string saveFolder = null)
+	{
+		GameHost host = Start(saveFolder);
+		RunUntil(host, () => MenuSceneUIController._sharedInstance != null);
+		host.Wait(1);
+		return host;
+	}
+
 	/// <summary>Runs frames until the condition holds, for at most ten seconds of real time: a web
 	/// request (the unreachable servers) ends in real time, not in frames.</summary>
 	public static void RunUntil(GameHost host, Func<bool> condition)
