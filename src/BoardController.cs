@@ -539,9 +539,7 @@ public class BoardController : MonoBehaviour {
 							continue;
 						}
 					}
-					// The upward neighbour uses y - 1 > 0, so row 0 is never checked as a
-					// neighbour from row 1.
-					if (y - 1 > 0 && boards[x, y - 1] != null && boards[x, y - 1].gameObject.activeSelf && !boards[x, y - 1].IsEmpty()) {
+					if (y - 1 >= 0 && boards[x, y - 1] != null && boards[x, y - 1].gameObject.activeSelf && !boards[x, y - 1].IsEmpty()) {
 						Block targetBlock = boards[x, y - 1].GetBlock();
 						
 						if (block.GetType() == targetBlock.GetType() || targetBlock.GetType() == PublicEnums.BLOCKTYPE.Empty) {
@@ -755,7 +753,7 @@ public IEnumerator GuideMatching() {
 								lineGroup.Add(new Vector2(_x, _y) );
 							}
 						}
-						if (_y - 1 > 0 && !search  && endCart  && !lineGroup.Contains(new Vector2(_x, _y - 1))
+						if (_y - 1 >= 0 && !search  && endCart  && !lineGroup.Contains(new Vector2(_x, _y - 1))
 							&& boards[_x, _y - 1] != null && boards[_x, _y - 1].gameObject.activeSelf && !boards[_x, _y - 1].IsEmpty()) {
 							Block targetBlock = boards[_x, _y - 1].GetBlock();
 							
