@@ -111,6 +111,10 @@ public static partial class Scenes
 		foreach (string name in new[] { "ShopUI", "Popup_OK", "SettingUI", "Setting_Apple_UI", "Terms_ENGLISH_CHECK",
 			"Terms_KOREAN_CHECK", "HelpUI", "NoticeUI", "Setting_Launguage" })
 			Child(popups, name);
+		// The help and terms check popups scroll their text back to the top.
+		foreach (string path in new[] { "HelpUI/Popup/Scroll View", "Terms_ENGLISH_CHECK/Popup/PrivacyPolicy/Scroll View",
+			"Terms_KOREAN_CHECK/Popup/PrivacyPolicy/Scroll View_PrivacyPolicy", "Terms_KOREAN_CHECK/Popup/Terms of Service/Scroll View_Terms of Service" })
+			Child(popups, path).AddComponent<ScrollRect>().content = (RectTransform)Child(popups, path + "/Viewport/Content").transform;
 
 		// Three acts follow the pages: each curtain's ActCenter crosses the middle of the screen
 		// halfway between two pages, as the stage anchor scrolls.

@@ -1088,6 +1088,7 @@ public class PopupController : MonoBehaviour
             bgm_on_button.onClick.AddListener(delegate {
                 PlayButtonSound();
                 GameData._isOnBGM = !GameData._isOnBGM;
+                PlayerPrefs.SetInt("IsBgmMute", GameData._isOnBGM ? 0 : 1);
                 bgm_on_button.transform.parent.FindChild("Off").gameObject.SetActive(true);
                 bgm_on_button.transform.parent.FindChild("On").gameObject.SetActive(false);
                 AudioManager.GetSharedInstance().SetMute(!GameData._isOnBGM);
@@ -1096,6 +1097,7 @@ public class PopupController : MonoBehaviour
             bgm_off_button.onClick.AddListener(delegate {
                 PlayButtonSound();
                 GameData._isOnBGM = !GameData._isOnBGM;
+                PlayerPrefs.SetInt("IsBgmMute", GameData._isOnBGM ? 0 : 1);
                 bgm_off_button.transform.parent.FindChild("On").gameObject.SetActive(true);
                 bgm_off_button.transform.parent.FindChild("Off").gameObject.SetActive(false);
                 AudioManager.GetSharedInstance().SetMute(!GameData._isOnBGM);
@@ -1104,6 +1106,7 @@ public class PopupController : MonoBehaviour
             sfx_on_button.onClick.AddListener(delegate {
                 PlayButtonSound();
                 GameData._isOnSFX = !GameData._isOnSFX;
+                PlayerPrefs.SetInt("IsSfxMute", GameData._isOnSFX ? 0 : 1);
                 sfx_on_button.transform.parent.FindChild("Off").gameObject.SetActive(true);
                 sfx_on_button.transform.parent.FindChild("On").gameObject.SetActive(false);
                 AudioManager.GetSharedInstance().SetSfxMute(!GameData._isOnSFX);
@@ -1112,6 +1115,7 @@ public class PopupController : MonoBehaviour
             sfx_off_button.onClick.AddListener(delegate {
                 PlayButtonSound();
                 GameData._isOnSFX = !GameData._isOnSFX;
+                PlayerPrefs.SetInt("IsSfxMute", GameData._isOnSFX ? 0 : 1);
                 sfx_off_button.transform.parent.FindChild("On").gameObject.SetActive(true);
                 sfx_off_button.transform.parent.FindChild("Off").gameObject.SetActive(false);
                 AudioManager.GetSharedInstance().SetSfxMute(!GameData._isOnSFX);

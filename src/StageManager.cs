@@ -277,9 +277,9 @@ public class StageManager : MonoBehaviour
 
     public void OpenGetItemPopup()
     {
-        // Random.Range with ints excludes the upper bound, so idx is 1..9. That gives RemoveOne
-        // 8/9 and HorizontalUpgrade 1/9, and the VerticalPaint branch is never reached.
-        int getItemIdx = UnityEngine.Random.Range(1, 10);
+        // Random.Range with ints excludes the upper bound, so idx is 1..10: RemoveOne 8/10,
+        // HorizontalUpgrade 1/10 and VerticalPaint 1/10.
+        int getItemIdx = UnityEngine.Random.Range(1, 11);
 
         PublicEnums.ITEMTYPE itemType;
 
