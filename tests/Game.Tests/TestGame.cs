@@ -47,7 +47,7 @@ public static class TestGame
 			host.RunFrames(1);
 			System.Threading.Thread.Sleep(1);
 		}
-		Assert.True(condition(), "timed out");
+		Assert.True(condition(), "timed out " + host.Show("PopupUI") + host.Show("TopUI") + (GameData.currScene == PublicEnums.SCENESTATE.GameScene ? StageManager.GetInstance().GetState() + " drop=" + BoardController.GetInstance().IsDroppingBlock() + " special=" + BoardController.GetInstance()._isActiveSpecialProcess : ""));
 	}
 
 	/// <summary>An engine restart: every object gone, PlayerPrefs read again from the save folder,
