@@ -140,6 +140,8 @@ namespace GoogleMobileAds.Api
             }
             loaded = false;
             Debug.Log("[ads] interstitial shown");
+            // A full-screen ad takes the app's focus and gives it back when it closes.
+            Player.Focus(false);
             Player.Later(() =>
             {
                 Debug.Log("[ads] interstitial closed");
@@ -147,6 +149,7 @@ namespace GoogleMobileAds.Api
                 {
                     OnAdClosed(this, EventArgs.Empty);
                 }
+                Player.Focus(true);
             });
         }
 
@@ -207,6 +210,7 @@ namespace GoogleMobileAds.Api
             }
             loaded = false;
             Debug.Log("[ads] rewarded video shown");
+            Player.Focus(false);
             Player.Later(() =>
             {
                 Debug.Log("[ads] rewarded video rewarded and closed");
@@ -218,6 +222,7 @@ namespace GoogleMobileAds.Api
                 {
                     OnAdClosed(this, EventArgs.Empty);
                 }
+                Player.Focus(true);
             });
         }
     }
