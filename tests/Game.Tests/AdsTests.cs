@@ -7,31 +7,6 @@ using Xunit;
 /// <summary>The interstitial's gates and the app regaining focus, through the host's `focus`.</summary>
 public class AdsTests
 {
-	static GameHost Menu()
-	{
-		GameHost host = TestGame.Start();
-		TestGame.RunUntil(host, () => MenuSceneUIController._sharedInstance != null);
-		host.Wait(1);
-		return host;
-	}
-
-	/// <summary>Stage 1 from the menu's Quick Start, past its stage info and tutorial, up to drawing.</summary>
-	static GameHost Play()
-	{
-		GameHost host = Menu();
-		host.Execute("click TopMenuUI/QuickStartButton");
-		TestGame.RunUntil(host, () => host.Show("StageInfoUI/Popup/Button").StartsWith("Button"));
-		host.Execute("click StageInfoUI/Popup/Button");
-		host.Wait(3);
-		while (host.Show("TutorialUI/Popup/Button_OK").StartsWith("Button_OK"))
-		{
-			host.Execute("click TutorialUI/Popup/Button_OK");
-			host.Wait(1);
-		}
-		TestGame.RunUntil(host, () => StageManager.GetInstance().IsDrawable());
-		return host;
-	}
-
 	[Theory]
 	[InlineData(90, false, false, 0, false, true)]
 	[InlineData(80, false, false, 0, false, false)]
@@ -41,7 +16,7 @@ public class AdsTests
 	[InlineData(90, false, false, 0, true, false)]
 	public void FocusInTheMenuShowsAnInterstitialOnlyPastItsGates(int sinceLastAd, bool storePrompt, bool firstRun, int sinceStart, bool fromAchievements, bool shown)
 	{
-		GameHost host = Menu();
+		GameHost host = TestGame.StartAtMenu();
 		AdmobManager ads = AdmobManager.GetSharedInstance();
 		typeof(AdmobManager).GetField("_interstitialTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ads, DateTime.Now.AddSeconds(-sinceLastAd));
 		ads.isShowIAP = storePrompt;
@@ -81,7 +56,8 @@ public class AdsTests
 	[InlineData("isShowInterstitial")]
 	public void FocusInPlayPausesUnlessAStorePromptOrOurOwnAdTookIt(string flag)
 	{
-		GameHost host = Play();
+		GameHost host = PlayTests.StartStage();
+		TestGame.RunUntil(host, () => StageManager.GetInstance().IsDrawable());
 		AdmobManager ads = AdmobManager.GetSharedInstance();
 		if (flag != null)
 			typeof(AdmobManager).GetField(flag).SetValue(ads, true);

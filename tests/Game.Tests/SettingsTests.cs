@@ -20,10 +20,7 @@ public class SettingsTests
 			GameDataManager.GetSharedInstance().SaveOpenPack(p);
 		for (int s = 0; s < (stage - 1) % 80; s++)
 			GameDataManager.GetSharedInstance().SaveClearStage((stage - 1) / 80, s, 3);
-		GameHost host = TestGame.Start(save);
-		TestGame.RunUntil(host, () => MenuSceneUIController._sharedInstance != null);
-		host.Wait(1);
-		return host;
+		return TestGame.StartAtMenu(save);
 	}
 
 	/// <summary>Stage N from Quick Start, past its stage and mission popups.</summary>
