@@ -50,7 +50,7 @@ public static partial class Scenes
 	}
 
 	/// <summary>Fills every sprite field of a SpriteSwap with blank sprites named after the field,
-	/// arrays long enough for every index the code uses.</summary>
+	/// arrays long enough for every index the code uses (the combo digit reaches past 10).</summary>
 	static SpriteSwap Sprites(GameObject go)
 	{
 		SpriteSwap swap = go.AddComponent<SpriteSwap>();
@@ -60,7 +60,7 @@ public static partial class Scenes
 				field.SetValue(swap, Blank(field.Name));
 			else
 			{
-				Sprite[] sprites = new Sprite[10];
+				Sprite[] sprites = new Sprite[20];
 				for (int i = 0; i < sprites.Length; i++)
 					sprites[i] = Blank(field.Name + i);
 				field.SetValue(swap, sprites);
