@@ -8,7 +8,7 @@ public class UITween
 {
 	public class AnimationParts
 	{
-		public enum EndTweenClose { DEACTIVATE, DESTROY, NOTHING }
+		public enum EndTweenClose { DEACTIVATE, NOTHING }
 
 		public EndTweenClose EndState = EndTweenClose.NOTHING;
 	}
@@ -73,8 +73,6 @@ public class EasyTween : MonoBehaviour
 		_elapsed = -1f;
 		if (_isClosing && animationParts.EndState == UITween.AnimationParts.EndTweenClose.DEACTIVATE)
 			gameObject.SetActive(false);
-		else if (_isClosing && animationParts.EndState == UITween.AnimationParts.EndTweenClose.DESTROY)
-			Destroy(gameObject);
 	}
 
 	void Apply(float t)
