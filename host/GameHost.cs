@@ -86,8 +86,16 @@ public class GameHost
 			string line;
 			if (lines.TryTake(out line))
 			{
-				if (!Execute(line))
-					return;
+				// As on a phone, an exception thrown from what a command sets off is logged and play goes on.
+				try
+				{
+					if (!Execute(line))
+						return;
+				}
+				catch (Exception e)
+				{
+					Output.WriteLine("Exception: " + e);
+				}
 			}
 			else if (lines.IsCompleted)
 				return;

@@ -81,13 +81,15 @@ public static partial class Scenes
 		((RectTransform)go.transform).anchoredPosition = new Vector2(5000f, 0f);
 	}
 
-	/// <summary>The start-up scene; its Korean terms popup's agree checks start unticked.</summary>
+	/// <summary>The start-up scene; its Korean terms popup's agree checks start unticked, and the
+	/// quit popup waits hidden.</summary>
 	static void BuildStartUp()
 	{
 		Root("CIScene").AddComponent<CIScene>();
 		GameObject terms = Root("Terms_KOREAN");
 		foreach (string part in new[] { "PrivacyPolicy", "Terms of Service" })
 			Child(terms, "Popup/" + part + "/Button_Agree/Image_Check").AddComponent<Image>().enabled = false;
+		Child(Root("PopupUI"), "Popup_OK").SetActive(false);
 	}
 
 	static void BuildMenu()

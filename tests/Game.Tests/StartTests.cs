@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -14,13 +15,24 @@ public class StartTests
 	}
 
 	[Fact]
-	public void KoreanCurrencyShowsTermsAndBothAgreesReachTheMenu()
+	public void KoreanPhoneShowsTermsWithQuitOnBackAndBothAgreesReachTheMenu()
 	{
+		// A first run on a Korean phone: the store answers in won and the script is Korean.
 		UnityPurchasing.CurrencyCode = "KRW";
+		CultureInfo machine = CultureInfo.CurrentUICulture;
+		CultureInfo.CurrentUICulture = new CultureInfo("ko-KR");
 		try
 		{
 			GameHost host = TestGame.Start(seconds: 1);
 			Assert.Null(MenuSceneUIController._sharedInstance);
+			Assert.Contains("Terms of Service", host.Show("Terms_KOREAN"));
+			// The back button offers the quit popup in Korean; No leaves the terms up.
+			host.Execute("key Escape");
+			host.Wait(1);
+			Assert.Contains("Text_Title \"게임 종료\"", host.Show("Popup_OK"));
+			host.Execute("click Popup_OK/Popup/Button_Exit");
+			host.Wait(1);
+			Assert.Null(GameObject.Find("Popup_OK"));
 			Assert.Contains("Terms of Service", host.Show("Terms_KOREAN"));
 
 			host.Execute("click Terms_KOREAN/Popup/PrivacyPolicy/Button_Agree");
@@ -34,6 +46,7 @@ public class StartTests
 		finally
 		{
 			UnityPurchasing.CurrencyCode = null;
+			CultureInfo.CurrentUICulture = machine;
 		}
 	}
 }
