@@ -68,6 +68,8 @@ public class Block : MonoBehaviour
 	/// 포인트 오브젝트
 	/// </summary>
 	GameObject _pointObject;
+	// Whether the badge showed before the column move hid it.
+	bool _isPointShown;
 
 	/// <summary>
 	/// 포인트 텍스트
@@ -1399,6 +1401,7 @@ public class Block : MonoBehaviour
 		// The time grows with the number of rows travelled. For example, 3 rows gives 0.1 * 3 +
 		// 0.2 = 0.5 s, and 0 rows gives 0.3 s.
 		float time = _y - topBlockIdx == 0 ? 0.3f : 0.1f * (_y - topBlockIdx) + 0.2f;
+		_isPointShown = _pointObject.activeSelf;
 		_pointObject.SetActive(false);
 
 		iTween.MoveTo(gameObject,
@@ -1429,14 +1432,14 @@ public class Block : MonoBehaviour
 				, "oncomplete", "EndMoveTo"));
 
 		StartCoroutine (DelayCallback (time, () => {
-			// Only eagles get their scale, idle clip and badge restored here.
+			// Every block gets its scale and badge back; only eagles have an idle clip to restore.
+			iTween.ScaleTo(gameObject,
+				new Vector3(1f, 1f, 1f)
+				, 0.1f);
+			_pointObject.SetActive(_isPointShown);
 			if(_blockType == PublicEnums.BLOCKTYPE.Eagle)
 			{
-				iTween.ScaleTo(gameObject,
-					new Vector3(1f, 1f, 1f)
-					, 0.1f);
 				_ani.state.SetAnimation(0, "06_eagle" + _stackPoint + "_normal", true);
-				_pointObject.SetActive(true);
 			}
 		}));
 	}

@@ -171,6 +171,7 @@ public class BoardController : MonoBehaviour {
 		
 		_shuffleCount = 0;
 		_delayRemoveCount = 0;
+		_processWaterRouterCount = 0;
 		
 		boardGroup.SetActive(false);
 		blockGroup.SetActive(false);
@@ -210,8 +211,10 @@ public class BoardController : MonoBehaviour {
 					if (x < _boardWidth && y < _boardHeight) {
 						string type = stageDataArr[(y * _boardWidth)+ x].asObject().get("board_type").asString();
 						// A board_type of "-1" marks a hole. The cell stays in the array but is
-						// inactive, and many checks treat an inactive cell as a wall.
+						// inactive, and many checks treat an inactive cell as a wall. It is made
+						// basic so a conveyor type from an earlier stage does not stay on it.
 						if (type == "-1") {
+							boards[x, y].SetType(PublicEnums.BOARDTYPE.Basic);
 							boards[x, y].gameObject.SetActive(false);
 						}
 						else {
@@ -244,6 +247,7 @@ public class BoardController : MonoBehaviour {
 						int _y = (_boardHeight - 1) - y;
 						string type = stageDataArr[(_y * _boardWidth) + x].asObject().get("board_type").asString();
 						if (type == "-1") {
+							boards[x, y].SetType(PublicEnums.BOARDTYPE.Basic);
 							boards[x, y].gameObject.SetActive(false);
 						}
 						else {
@@ -606,7 +610,7 @@ public class BoardController : MonoBehaviour {
 		List<Block> randomList = new List<Block>();
 		
 		while (blocks.Count > 0) {
-			int ran = UnityEngine.Random.Range(0, randomList.Count);
+			int ran = UnityEngine.Random.Range(0, randomList.Count + 1);
 			randomList.Insert(ran, blocks.Pop());
 		}
 		
@@ -1804,6 +1808,8 @@ public IEnumerator GuideMatching() {
 													
 													isLoop = false;
 													isActiveOctopus = true;
+													// Ends the column scan as well, so only one block is inked.
+													sub_x = _boardWidth;
 													break;
 												}
 											}
@@ -2475,7 +2481,8 @@ public IEnumerator GuideMatching() {
 		yield return new WaitForSeconds(delay);
 		
 		
-		if (callback != null) {
+		// A cell another removal has already emptied gets no pop effect.
+		if (callback != null && !boards[x, y].IsEmpty()) {
 			// The callback gets the block's position just before removal, for the pop effect.
 			callback(boards[x, y].GetBlock().GetPosition());
 		}

@@ -53,11 +53,12 @@ public class FocusAnchorController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Ends the running coroutine on its next frame without snapping to the target.
+    /// Ends the running coroutine at once without snapping to the target.
     /// </summary>
     public void StopSpring()
     {
         _isSpring = false;
+        StopCoroutine("ReturnMotionCoroutine");
     }
 
 	// Update is called once per frame

@@ -444,6 +444,7 @@ public class LineController : MonoBehaviour
 						else
 						{
 							BoardController.GetInstance().AddPointOnlyOneBreak(indexColumn, indexRow, 1);
+							lastRemoveValue -= _blocks[i].GetPoint();
 							BoardController.GetInstance().AddPoint(indexColumnUpgrade, indexRowUpgrade, lastRemoveValue);
 						}
 

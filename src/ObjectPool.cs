@@ -128,7 +128,8 @@ public class ObjectPool : MonoBehaviour {
 				int dropMaximumIndex = (int)dropBoxs[0][0].y;
 
 				int currentMoveCount = StageManager.GetInstance().GetMoveCount();   //사용된 턴
-				// Counts moves past min, not moves left; it is negative before min is reached.
+				// The move count counts down, so this is the moves left before it falls below min;
+				// it is negative once the section has passed.
 				int remainMoveCount = currentMoveCount - dropMinimumIndex ;         // Min ~ Max 사이에서 남은 턴
     			int currentBoxCount = BoardController.GetInstance().GetCountBlockByType(PublicEnums.BLOCKTYPE.Box);
 
@@ -256,13 +257,16 @@ public class ObjectPool : MonoBehaviour {
 
 		// The block is reset and requeued immediately, even while its animation or delayed parking
 		// is still running. A GetBlockObject call before the delay ends can hand out the same
-		// object, and the pending coroutine will later deactivate it.
+		// object, so the pending coroutine parks it only if it is still in the queue.
 		blockCS.Reset();
 		blocks.Enqueue(obj);
 	}
 
 	private IEnumerator DelayAddObjectPool(float delay, GameObject obj) {
 		yield return new WaitForSeconds(delay);
+		if(!blocks.Contains(obj)) {
+			yield break;
+		}
 		obj.transform.SetParent(transform);
 		obj.transform.localPosition = new Vector3( 0.0f, 10000.0f );
 		obj.transform.name = "blockPool";

@@ -223,7 +223,7 @@ public class StageManager : MonoBehaviour
                         if(int.Parse(_moveText.text) > 5 && !IsMissionAllClear(true))
                         {
                             GameData._rewardItemAds = System.DateTime.Now;
-                            StartCoroutine(CountDownRadialSlideUI());    
+                            StartCoroutine("CountDownRadialSlideUI");    
                         }
                     }
                     else
@@ -237,7 +237,7 @@ public class StageManager : MonoBehaviour
         #endregion
 
         // 5초 이상 팁
-        if((System.DateTime.Now - guideTime).Seconds >= 5 && IsDrawable() && !LineController.GetInstance().isDrawing)
+        if((System.DateTime.Now - guideTime).TotalSeconds >= 5 && IsDrawable() && !LineController.GetInstance().isDrawing)
         {
             guideTime = System.DateTime.Now;
             // The TutorialUI check treats localPosition == zero as "tutorial showing". Hints are
@@ -256,6 +256,10 @@ public class StageManager : MonoBehaviour
 
     void RepositionTopUIIsLoaded()
     {
+        if(isRepositionTopUI)
+        {
+            return;
+        }
         var TopUI = GameObject.Find("TopUI");
         TopUI.transform.localPosition += new Vector3(0, 93.0f);
         // This runs once per scene, guarded by isRepositionTopUI, so the 93-unit shift is never
@@ -1267,7 +1271,7 @@ public class StageManager : MonoBehaviour
         int moveCount = int.Parse(this._moveText.text);
         // The first five bonus moves slow down and then level off. Example: with 0 used the delay
         // is 0.75s, with 3 used it is 0.3s, and after 5 it is always 0.15s.
-        float delay = _startBonusMoveCount - moveCount > 5 ? 0.15f : 0.15f * (5 - (_startBonusMoveCount - moveCount));
+        float delay = _startBonusMoveCount - moveCount >= 5 ? 0.15f : 0.15f * (5 - (_startBonusMoveCount - moveCount));
 
         yield return new WaitForSeconds(delay);
         
@@ -1692,8 +1696,7 @@ public class StageManager : MonoBehaviour
     }
 
     /// <summary>
-    /// StopCoroutine by name only stops coroutines that were started by name. The offer above is
-    /// started with an IEnumerator.
+    /// StopCoroutine by name only stops coroutines that were started by name, as the offer above is.
     /// </summary>
     public void StopRadialSlideUI()
     {

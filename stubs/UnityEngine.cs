@@ -1455,7 +1455,9 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public Sprite sprite { get; set; }
-        public float fillAmount { get; set; } = 1f;
+        float _fillAmount = 1f;
+        // Kept between 0 and 1, as the engine does.
+        public float fillAmount { get { return _fillAmount; } set { _fillAmount = Mathf.Clamp01(value); } }
     }
 
     public class Text : Graphic
