@@ -799,6 +799,9 @@ public class PopupController : MonoBehaviour
         Button yes_button = transform.FindChild("Popup/Button_Yes").GetComponent<Button>();
         Button no_button = transform.FindChild("Popup/Button_No").GetComponent<Button>();
         Button exit_button = transform.FindChild("Popup/Button_Exit").GetComponent<Button>();
+        yes_button.onClick.RemoveAllListeners();
+        no_button.onClick.RemoveAllListeners();
+        exit_button.onClick.RemoveAllListeners();
 
         yes_button.onClick.AddListener(delegate {
             PlayButtonSound();
@@ -864,6 +867,8 @@ public class PopupController : MonoBehaviour
 
         Button ok_button = transform.FindChild("Popup/Button_OK").GetComponent<Button>();
         Button exit_button = transform.FindChild("Popup/Button_Exit").GetComponent<Button>();
+        ok_button.onClick.RemoveAllListeners();
+        exit_button.onClick.RemoveAllListeners();
 
         ok_button.onClick.AddListener(delegate {
             PlayButtonSound();
@@ -1266,10 +1271,11 @@ public class PopupController : MonoBehaviour
     public void InitStageInfoPopup(int stage, VoidCallback SuccessCallback) 
     {
         Button next_button = transform.FindChild("Popup/Button").GetComponent<Button>();
+        AndroidBackButtonManager.VoidCallback backButtonEvent = () => {
+            ProcessOnlySuccess(0.5f);
+        };
         next_button.onClick.AddListener(delegate {
-            AndroidBackButtonManager.GetSharedInstance().RemoveBackButtonEvent(() =>{
-                ProcessOnlySuccess(0.5f);       
-            });
+            AndroidBackButtonManager.GetSharedInstance().RemoveBackButtonEvent(backButtonEvent);
             ProcessOnlySuccess(0.5f);
         });
         next_button.onClick.AddListener(delegate {
@@ -1354,9 +1360,7 @@ public class PopupController : MonoBehaviour
         exit_animationClipName = "Popup_Disappear";
         AndroidBackButtonManager.GetSharedInstance().ClearBackButtonEvent();
         StartCoroutine(EnterAnimation(0.2f, false, delegate {
-            AndroidBackButtonManager.GetSharedInstance().SetBackButtonEvent(()=>{
-                ProcessOnlySuccess(0.5f);
-            });
+            AndroidBackButtonManager.GetSharedInstance().SetBackButtonEvent(backButtonEvent);
         }));
     }
 

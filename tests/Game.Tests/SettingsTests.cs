@@ -281,6 +281,25 @@ public class SettingsTests
 	}
 
 	[Fact]
+	public void OkAndYesNoPopupsShownAgainRunTheirCallbackOncePerClick()
+	{
+		GameHost host = Menu();
+		int yes = 0, ok = 0;
+		for (int i = 0; i < 2; i++)
+		{
+			PopupController.YesNoInstance("End_Title", "End_Quit", () => yes++);
+			host.Wait(1);
+			Click(host, "Popup_YesNo/Popup/Button_Yes");
+			host.Wait(1);
+			PopupController.OkInstance("End_Title", "End_Quit", false, () => ok++, null, null);
+			host.Wait(1);
+			Click(host, "Popup_OK/Popup/Button_OK");
+			host.Wait(1);
+		}
+		Assert.Equal(new[] { 2, 2 }, new[] { yes, ok });
+	}
+
+	[Fact]
 	public void BackInStageSelectReturnsToTheTopMenu()
 	{
 		GameHost host = Menu();
