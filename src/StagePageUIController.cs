@@ -300,11 +300,10 @@ public class StagePageUIController : MonoBehaviour
 			{
 				for (int r = 0; r < row; r++) 
 				{
-					// Rows are reset to their list order, but each anchor keeps its name and
-					// position, so after scrolling the labels can differ from where the anchor
-					// sits.
+					// Each anchor keeps its name and position after scrolling, so its row number is
+					// read back from its name, skipping the six characters of "Anchor".
 					GameObject newObj = ((Transform)_stageButtonAnchorList[r]).transform.FindChild("StageButton" + col).gameObject;
-					int stageButtonIndex = col + r * MenuSceneManager._rowStageCount;
+					int stageButtonIndex = col + int.Parse(_stageButtonAnchorList[r].name.Substring(6)) * MenuSceneManager._rowStageCount;
 					SetButtonState(newObj.GetComponent<Button>(), stageButtonIndex);
 				}
 			}

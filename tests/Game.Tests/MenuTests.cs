@@ -44,6 +44,9 @@ public class MenuTests
 		host.Wait(1);
 		Assert.Contains("Text \"76\"", host.Show("StageSelectScrollView0/Viewport/Content"));
 		Assert.DoesNotContain("Text \"1\"\n", host.Show("StageSelectScrollView0/Viewport/Content"));
+		StageUIController._sharedInstance.RefreshStageSelectUI(0);
+		Assert.Contains("Text \"76\"", host.Show("StageSelectScrollView0/Viewport/Content"));
+		Assert.DoesNotContain("Text \"1\"\n", host.Show("StageSelectScrollView0/Viewport/Content"));
 	}
 
 	[Fact]
