@@ -513,8 +513,8 @@ public class EditController : MonoBehaviour
         int blockX = 0;
         int blockY = 0;
 
-        blockX = _boardX % 2 == 0 ? -70 * (_boardX / 2) : -80 * (_boardX / 2);
-        blockY = _boardY % 2 == 0 ? 50 * (_boardY / 2) : 60 * (_boardY / 2);
+        blockX = _boardX % 2 == 0 ? -80 * (_boardX / 2) + 40 : -80 * (_boardX / 2);
+        blockY = _boardY % 2 == 0 ? 60 * (_boardY / 2) - 30 : 60 * (_boardY / 2);
 
         for(int y = 0; y < 9; ++y)
         {

@@ -54,7 +54,7 @@ public class LocalizationManager : MonoBehaviour {
 
 		foreach( XmlNode txtNode in languageNode.ChildNodes )
 		{
-			_scriptDictionary.Add(txtNode.LocalName, txtNode.InnerText);
+			_scriptDictionary[txtNode.LocalName] = txtNode.InnerText;
 		}
 	}
 
