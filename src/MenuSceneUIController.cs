@@ -306,7 +306,7 @@ public class MenuSceneUIController : MonoBehaviour {
 	 * Return :
 	 **/
 	void Update() {
-		if (Input.GetKeyDown(KeyCode.A)) {
+		if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.A)) {
 			SceneManager.LoadScene("EditerScene");
 		}
 	}

@@ -925,6 +925,8 @@ namespace UnityEngine
 
     public static class Debug
     {
+        /// <summary>The host runs as a development build, where the menu's editor key works.</summary>
+        public static bool isDebugBuild { get { return true; } }
         public static void Log(object message) { Console.WriteLine(message); }
         public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
