@@ -20,6 +20,9 @@ public class AdmobManager : MonoBehaviour {
 	private BannerView _rectBannerAd;
 	private RewardBasedVideoAd _rewardVideoAd;
 	private InterstitialAd _interstitialAd;
+	// The last registered video handlers, removed when the next video registers its own.
+	private System.EventHandler<GoogleMobileAds.Api.Reward> _rewardedHandler;
+	private System.EventHandler<System.EventArgs> _closedHandler;
 	/// <summary>
 	/// Starting at Now means no interstitial can show within 90 seconds of this component being
 	/// created.
@@ -307,7 +310,9 @@ public class AdmobManager : MonoBehaviour {
 	public void AdClosedRewardVideo(VoidCallback successCallback) {
 		if(_rewardVideoAd != null) {
 			if(_rewardVideoAd.IsLoaded()) {
-				_rewardVideoAd.OnAdRewarded += delegate(object sender, GoogleMobileAds.Api.Reward e) {
+				_rewardVideoAd.OnAdRewarded -= _rewardedHandler;
+				_rewardVideoAd.OnAdClosed -= _closedHandler;
+				_rewardVideoAd.OnAdRewarded += _rewardedHandler = delegate(object sender, GoogleMobileAds.Api.Reward e) {
 					if(successCallback != null) {
 						successCallback();
 						// Nulling the callback makes this handler grant the reward at most once.
@@ -315,7 +320,7 @@ public class AdmobManager : MonoBehaviour {
 					}
 				};
 				
-				_rewardVideoAd.OnAdClosed += delegate(object sender, System.EventArgs e) {			
+				_rewardVideoAd.OnAdClosed += _closedHandler = delegate(object sender, System.EventArgs e) {			
                     // Clearing the flag lets LoadRewarVideo issue a fresh request for the next
                     // video.
                     isLoadedRewardAd = false;

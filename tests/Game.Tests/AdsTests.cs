@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using GoogleMobileAds.Api;
 using UnityEngine;
 using Xunit;
 
@@ -66,5 +67,24 @@ public class AdsTests
 		Assert.Equal(flag == null, host.Show("PopupUI").Contains("PausedUI"));
 		if (flag != null)
 			Assert.False((bool)typeof(AdmobManager).GetField(flag).GetValue(ads));
+	}
+
+	[Fact]
+	public void VideoClosedBeforeItsRewardGrantsNothingWithTheNextVideo()
+	{
+		GameHost host = PlayTests.StartStage();
+		AdmobManager ads = AdmobManager.GetSharedInstance();
+		TestGame.RunUntil(host, () => ads.IsLoadedRewardVideo());
+		int first = 0, second = 0;
+		ads.AdClosedRewardVideo(() => first++);
+		// The player closes the first video before its reward.
+		RewardBasedVideoAd video = RewardBasedVideoAd.Instance;
+		((EventHandler<EventArgs>)typeof(RewardBasedVideoAd).GetField("OnAdClosed", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(video))(video, EventArgs.Empty);
+		TestGame.RunUntil(host, () => ads.IsLoadedRewardVideo());
+		ads.AdClosedRewardVideo(() => second++);
+		ads.ShowRewardVideo();
+		host.Wait(1);
+		Assert.Equal(0, first);
+		Assert.Equal(1, second);
 	}
 }
