@@ -736,15 +736,15 @@ public class GameDataManager : MonoBehaviour
         var www = new WWW(connectUrl, body, header);
 
         var progressTime = 0f;
-        // Stops waiting after about 5 seconds; a timed-out request with no error is then reported
-        // as success.
+        // Stops waiting after about 5 seconds; a request still unfinished then is reported as a
+        // failure.
         while (!www.isDone && www.error == null && progressTime < 5f)
         {
             progressTime += Time.deltaTime;
             yield return 0;
         }
 
-        if (www.error != null)
+        if (!www.isDone || www.error != null)
         {
             Debug.LogError(www.error);
             if (failedCallback != null)
@@ -810,7 +810,7 @@ public class GameDataManager : MonoBehaviour
             yield return 0;
         }
 
-        if (www.error != null)
+        if (!www.isDone || www.error != null)
         {
             Debug.LogError("Load Failed : " + www.error);
             if (failedCallback != null)

@@ -1,3 +1,6 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -69,5 +72,31 @@ public class ProgressTests
 		Assert.True(data._playerStat._stageClearStateList[0][0]);
 		Assert.Equal(2, data._playerStat._stageStarStateList[0][0]);
 		Assert.Equal(4, data._playerStat._items[0]);
+	}
+
+	[Fact]
+	public void ServerSaveAndLoadStillUnansweredAfterFiveSecondsFail()
+	{
+		// A server on this machine that takes the request and never answers.
+		TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+		server.Start();
+		try
+		{
+			GameHost host = TestGame.Start();
+			GameDataManager data = GameDataManager.GetSharedInstance();
+			string url = "http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port + "/";
+			string saved = null, loaded = null;
+			typeof(GameDataManager).GetMethod("PostGameData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(data, new object[] { url, "key", "player", "data",
+				(GameDataManager.VoidCallback)(() => saved = "saved"), (GameDataManager.VoidCallback)(() => saved = "failed") });
+			typeof(GameDataManager).GetField("_serverUrl", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(data, url);
+			data.LoadGameDataFromServer(bytes => loaded = "loaded", () => loaded = "failed");
+			host.Wait(6);
+			Assert.Equal("failed", saved);
+			Assert.Equal("failed", loaded);
+		}
+		finally
+		{
+			server.Stop();
+		}
 	}
 }
