@@ -234,14 +234,15 @@ public class CIScene : MonoBehaviour
 			yield break;
 		}
 
+		// Started before the answer is read, so an answer that does not parse still goes on to the menu.
+		StartCoroutine (DelayLoadScene ());
+
 		MinimalJson.JsonObject data = MinimalJson.JsonObject.readFrom(www.text);
 
 		Debug.Log (www.text);
 
 		GameData.SetRequiredStarCount (1, data.get("chapter2").asInt ());
 		GameData.SetRequiredStarCount (2, data.get("chapter3").asInt ());
-
-		StartCoroutine (DelayLoadScene ());
 	}
     #endregion
 }
