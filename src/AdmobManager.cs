@@ -230,6 +230,7 @@ public class AdmobManager : MonoBehaviour {
 		// shown interstitial cannot be reused.
 		if(_interstitialAd != null) {
 			if(!_interstitialAd.IsLoaded()) {
+				_interstitialAd.Destroy();
 				_interstitialAd = new InterstitialAd(INTERSTITIAL_UNIT_ID);
 				_interstitialAd.LoadAd(request);
 			}
