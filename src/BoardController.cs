@@ -18,8 +18,7 @@ public class BoardController : MonoBehaviour {
 	private static BoardController _sharedInstance = null;
 	
 	/// <summary>
-	/// Cell pitch in local units. The layout code also uses 86 as a literal, so all of them must
-	/// change together.
+	/// Cell pitch in local units.
 	/// </summary>
 	private const int BOARDSIZE = 86;
 	private int _boardWidth = 0;
@@ -188,10 +187,10 @@ public class BoardController : MonoBehaviour {
 		
 		// Left edge chosen so the columns are centred on 0. Width 7 (odd) gives -86 * 3 = -258;
 		// width 8 (even) gives -43 - 86 * 3 = -301, which is half a cell further out.
-		int x_pos = _boardWidth % 2 == 0 ? -43 - 86 * ((_boardWidth / 2) - 1) : -86 * (_boardWidth / 2);
+		int x_pos = _boardWidth % 2 == 0 ? -43 - BOARDSIZE * ((_boardWidth / 2) - 1) : -BOARDSIZE * (_boardWidth / 2);
 		// Top row offset. Height 9 gives 86 * 4 = 344; height 8 gives 76 * 4 = 304. Rows are then
 		// spaced 85 apart, not 86.
-		int y_pos = _boardHeight % 2 == 0 ? 76 * (_boardHeight / 2) : 86 * (_boardHeight / 2);
+		int y_pos = _boardHeight % 2 == 0 ? 76 * (_boardHeight / 2) : BOARDSIZE * (_boardHeight / 2);
 
 		if (gameMode == PublicEnums.GAMEMODE.BlockDown) {
 			// All 72 cells are placed and indexed, even those outside the stage size. The outside
@@ -204,7 +203,7 @@ public class BoardController : MonoBehaviour {
 						boards[x, y] = ObjectPool.GetInstance().GetBoardObject().GetComponent<Board>();
 						boards[x, y].transform.SetParent(boardGroup.transform);
 					}
-					boards[x, y].transform.localPosition = new Vector3(x_pos + 86 * x, y_pos - 85 * y);
+					boards[x, y].transform.localPosition = new Vector3(x_pos + BOARDSIZE * x, y_pos - 85 * y);
 					boards[x, y].transform.localScale = Vector3.one;
 					boards[x, y].SetIdx(x, y);
 	
@@ -237,7 +236,7 @@ public class BoardController : MonoBehaviour {
 						boards[x, y] = ObjectPool.GetInstance().GetBoardObject().GetComponent<Board>();
 						boards[x, y].transform.SetParent(boardGroup.transform);
 					}
-					boards[x, y].transform.localPosition = new Vector3(x_pos + 86 * x, y_pos - 85 * y);
+					boards[x, y].transform.localPosition = new Vector3(x_pos + BOARDSIZE * x, y_pos - 85 * y);
 					boards[x, y].transform.localScale = Vector3.one;
 					boards[x, y].SetIdx(x, y);
 	
@@ -294,10 +293,10 @@ public class BoardController : MonoBehaviour {
 							// of 3. The third field is read only for Box.
 							string codes = stageDataArr[(y * _boardWidth ) + x].asObject().get("block_type").asString();
 							
-							int blockType = int.Parse(codes.Split('|')[0].ToString());
+							int blockType = int.Parse(codes.Split('|')[0]);
 							int subType = -1;
 							if (codes.Split('|').Length > 1) {
-								subType = int.Parse(codes.Split('|')[1].ToString());
+								subType = int.Parse(codes.Split('|')[1]);
 							}
 		
 							// -2 means "any colour", picked from the stage's colour quota by
@@ -321,7 +320,7 @@ public class BoardController : MonoBehaviour {
 									PublicEnums.BLOCKTYPE boxType = (PublicEnums.BLOCKTYPE)subType;
 									// Box requires all three fields. A code of only "type|sub"
 									// would throw at index 2.
-									int boxLife = int.Parse(codes.Split('|')[2].ToString());
+									int boxLife = int.Parse(codes.Split('|')[2]);
 									
 									block.SetColorType((PublicEnums.BLOCKTYPE)blockType);
 									block.InitBoxType(boxType, boxLife);
@@ -374,10 +373,10 @@ public class BoardController : MonoBehaviour {
 							int _y = (_boardHeight - 1) - y;
 							
 							string codes = stageDataArr[(_y * _boardWidth ) + x].asObject().get("block_type").asString();
-							int blockType = int.Parse(codes.Split('|')[0].ToString());
+							int blockType = int.Parse(codes.Split('|')[0]);
 							int subType = -1;
 							if (codes.Split('|').Length > 1) {
-								subType = int.Parse(codes.Split('|')[1].ToString());
+								subType = int.Parse(codes.Split('|')[1]);
 							}
 						
 							if (blockType == -2) {
@@ -395,7 +394,7 @@ public class BoardController : MonoBehaviour {
 								}
 								else if ((PublicEnums.BLOCKTYPE)blockType == PublicEnums.BLOCKTYPE.Box) {
 									PublicEnums.BLOCKTYPE boxType = (PublicEnums.BLOCKTYPE)subType;
-									int boxLife = int.Parse(codes.Split('|')[2].ToString());
+									int boxLife = int.Parse(codes.Split('|')[2]);
 									
 									block.SetColorType((PublicEnums.BLOCKTYPE)blockType);
 									block.InitBoxType(boxType, boxLife);
@@ -446,22 +445,22 @@ public class BoardController : MonoBehaviour {
 		for (int y = 0; y < _boardHeight; y++) {
 			for (int x = 0; x < _boardWidth; x++) {
 				if (boards[x, y] != null) {
-					PublicEnums.BOARDTYPE lineType = boards[x, y].GetType();
+					PublicEnums.BOARDTYPE boardType = boards[x, y].GetType();
 					
 					// A change of type closes the current run, so a Left run next to a Right run
 					// becomes two groups.
-					if (type != lineType) {
-						type = lineType;
+					if (type != boardType) {
+						type = boardType;
 						if (group.Count > 0) {
 							_oilBoardsGroup.Add(group); 
 							group = new List<Board>();
 						}
 					}
 					
-					if (lineType == PublicEnums.BOARDTYPE.OilLeft) {
+					if (boardType == PublicEnums.BOARDTYPE.OilLeft) {
 						group.Insert(0, boards[x, y]);
 					}
-					else if (lineType == PublicEnums.BOARDTYPE.OilRight) {
+					else if (boardType == PublicEnums.BOARDTYPE.OilRight) {
 						// Cells that are neither OilLeft nor OilRight are never added, so
 						// non-conveyor runs give no group.
 						group.Add(boards[x, y]);
@@ -488,7 +487,7 @@ public class BoardController : MonoBehaviour {
   	/// A single pair anywhere is enough to return false.
   	/// </summary>
   	public bool CheckShuffle() {
-  		int shuffleCount = 0;
+  		int movablePairCount = 0;
 		for (int x = 0; x < _boardWidth; x++) {
 			for (int y = 0; y < _boardHeight; y++) {
 				if (boards[x,y] != null && boards[x,y].gameObject.activeSelf && !boards[x,y].IsEmpty()) {
@@ -505,12 +504,12 @@ public class BoardController : MonoBehaviour {
 						
 						if (block.GetType() == targetBlock.GetType() || targetBlock.GetType() == PublicEnums.BLOCKTYPE.Empty) {
 							if (!targetBlock.IsFixedBlockType()) {
-								shuffleCount++;
+								movablePairCount++;
 								continue;
 							}
 						}
 						if (targetBlock.GetType() == PublicEnums.BLOCKTYPE.Cart) {
-							shuffleCount++;
+							movablePairCount++;
 							continue;
 						}
 					}
@@ -519,13 +518,13 @@ public class BoardController : MonoBehaviour {
 						
 						if (block.GetType() == targetBlock.GetType() || targetBlock.GetType() == PublicEnums.BLOCKTYPE.Empty) {
 							if (!targetBlock.IsFixedBlockType()) {
-								shuffleCount++;
+								movablePairCount++;
 								continue;
 							}
 						}
 						
 						if (targetBlock.GetType() == PublicEnums.BLOCKTYPE.Cart) {
-							shuffleCount++;
+							movablePairCount++;
 							continue;
 						}
 					}
@@ -534,12 +533,12 @@ public class BoardController : MonoBehaviour {
 						
 						if (block.GetType() == targetBlock.GetType() || targetBlock.GetType() == PublicEnums.BLOCKTYPE.Empty) {
 							if (!targetBlock.IsFixedBlockType()) {
-								shuffleCount++;
+								movablePairCount++;
 								continue;
 							}
 						}
 						if (targetBlock.GetType() == PublicEnums.BLOCKTYPE.Cart) {
-							shuffleCount++;
+							movablePairCount++;
 							continue;
 						}
 					}
@@ -548,19 +547,19 @@ public class BoardController : MonoBehaviour {
 						
 						if (block.GetType() == targetBlock.GetType() || targetBlock.GetType() == PublicEnums.BLOCKTYPE.Empty) {
 							if (!targetBlock.IsFixedBlockType()) {
-								shuffleCount++;
+								movablePairCount++;
 								continue;
 							}
 						}
 						if (targetBlock.GetType() == PublicEnums.BLOCKTYPE.Cart) {
-							shuffleCount++;
+							movablePairCount++;
 							continue;
 						}
 					}
 				}
 			}
 		}
-		if (shuffleCount > 0) {
+		if (movablePairCount > 0) {
 			return false;
 		}
 
@@ -597,7 +596,6 @@ public class BoardController : MonoBehaviour {
 					&& !boards[x, y].IsEmpty()) {
 					Block block = boards[x, y].GetBlock();
 					bool fixedType = block.IsFixedBlockType();
-					int point = boards[x, y].GetBlock().GetPoint();
 					if ( !fixedType ) {
 						blocks.Push( boards[x, y].GetBlock() );
 					}
@@ -690,19 +688,19 @@ public IEnumerator GuideMatching() {
 					PublicEnums.BLOCKTYPE curType = block.GetType();
 					
 					bool search = true;
-					// endCart goes false when the walk steps onto a Cart. That stops the walk, and
+					// notOnCart goes false when the walk steps onto a Cart. That stops the walk, and
 					// the Cart cell is removed from the chain afterwards.
-					bool endCart = true;
+					bool notOnCart = true;
 					List<Vector2> lineGroup = new List<Vector2>();
 					
-					while (search && endCart) {
+					while (search && notOnCart) {
 						search = false;
-						endCart = true;
+						notOnCart = true;
 						
 						// The Contains check stops the walk from stepping back onto cells already
 						// in this chain. The start cell is added only at the end, so the walk may
 						// step back onto it once.
-						if (_x - 1 >= 0 && !search &&  endCart && !lineGroup.Contains(new Vector2(_x - 1, _y))
+						if (_x - 1 >= 0 && !search &&  notOnCart && !lineGroup.Contains(new Vector2(_x - 1, _y))
 							 && boards[_x - 1, _y] != null && boards[_x - 1, _y].gameObject.activeSelf && !boards[_x - 1, _y].IsEmpty()) {
 							Block targetBlock = boards[_x - 1, _y].GetBlock();
 							
@@ -716,11 +714,11 @@ public IEnumerator GuideMatching() {
 							}
 							if (targetBlock.GetType() == PublicEnums.BLOCKTYPE.Cart) {
 								_x--;
-								endCart = false;
+								notOnCart = false;
 								lineGroup.Add(new Vector2(_x, _y) );
 							}
 						}
-						if (_x + 1 < _boardWidth && !search && endCart  && !lineGroup.Contains(new Vector2(_x + 1, _y)) 
+						if (_x + 1 < _boardWidth && !search && notOnCart  && !lineGroup.Contains(new Vector2(_x + 1, _y)) 
 							&& boards[_x + 1, _y] != null && boards[_x + 1, _y].gameObject.activeSelf && !boards[_x + 1, _y].IsEmpty()) {
 							Block targetBlock = boards[_x + 1, _y].GetBlock();
 							
@@ -735,11 +733,11 @@ public IEnumerator GuideMatching() {
 							
 							if (targetBlock.GetType() == PublicEnums.BLOCKTYPE.Cart) {
 								_x++;
-								endCart = false;
+								notOnCart = false;
 								lineGroup.Add(new Vector2(_x, _y) );
 							}
 						}
-						if (_y + 1 < _boardHeight && !search  && endCart  && !lineGroup.Contains(new Vector2(_x, _y + 1))
+						if (_y + 1 < _boardHeight && !search  && notOnCart  && !lineGroup.Contains(new Vector2(_x, _y + 1))
 							&& boards[_x, _y + 1] != null && boards[_x, _y + 1].gameObject.activeSelf && !boards[_x, _y + 1].IsEmpty()) {
 							Block targetBlock = boards[_x, _y + 1].GetBlock();
 							
@@ -753,11 +751,11 @@ public IEnumerator GuideMatching() {
 							}
 							if (targetBlock.GetType() == PublicEnums.BLOCKTYPE.Cart) {
 								_y++;
-								endCart = false;
+								notOnCart = false;
 								lineGroup.Add(new Vector2(_x, _y) );
 							}
 						}
-						if (_y - 1 >= 0 && !search  && endCart  && !lineGroup.Contains(new Vector2(_x, _y - 1))
+						if (_y - 1 >= 0 && !search  && notOnCart  && !lineGroup.Contains(new Vector2(_x, _y - 1))
 							&& boards[_x, _y - 1] != null && boards[_x, _y - 1].gameObject.activeSelf && !boards[_x, _y - 1].IsEmpty()) {
 							Block targetBlock = boards[_x, _y - 1].GetBlock();
 							
@@ -771,7 +769,7 @@ public IEnumerator GuideMatching() {
 							}
 							if (targetBlock.GetType() == PublicEnums.BLOCKTYPE.Cart) {
 								_y--;
-								endCart = false;
+								notOnCart = false;
 								lineGroup.Add(new Vector2(_x, _y) );
 							}
 							
@@ -779,7 +777,7 @@ public IEnumerator GuideMatching() {
 						
 					}
 					if (lineGroup.Count > 0) {
-						if (!endCart) {
+						if (!notOnCart) {
 							lineGroup.RemoveAt(lineGroup.Count-1);
 						}
 						// The start cell is added last, so every stored chain has at least two
@@ -872,11 +870,11 @@ public IEnumerator GuideMatching() {
 					continue;
 				}
 				if (boards[x, y] != null && boards[x,y].gameObject.activeSelf) {
-					PublicEnums.BOARDTYPE blockLineType =  boards[x, y].GetType();
+					PublicEnums.BOARDTYPE boardType =  boards[x, y].GetType();
 					
 					// Spreading starts only if a plain Basic cell in the square touches existing
 					// night sky.
-					if (blockLineType == PublicEnums.BOARDTYPE.Basic && IsAroundNightSky(new Vector2(x, y))) {
+					if (boardType == PublicEnums.BOARDTYPE.Basic && IsAroundNightSky(new Vector2(x, y))) {
 						if (!boards[x, y].IsEmpty()) {
 							PublicEnums.BLOCKTYPE type = boards[x, y].GetBlock().GetType();
 							bool fixedType = boards[x, y].GetBlock().IsFixedBlockType();
@@ -909,9 +907,9 @@ public IEnumerator GuideMatching() {
 				else {
 					if (boards[x, y] != null )
 					{
-						PublicEnums.BOARDTYPE blockLineType = boards[x, y].GetType();
+						PublicEnums.BOARDTYPE boardType = boards[x, y].GetType();
 						if (!boards[x, y].IsEmpty()) {
-							if (IsAroundNightSky(new Vector2(x, y)) && blockLineType == PublicEnums.BOARDTYPE.Basic) {
+							if (IsAroundNightSky(new Vector2(x, y)) && boardType == PublicEnums.BOARDTYPE.Basic) {
 								processed = true;
 							}
 							
@@ -1608,7 +1606,7 @@ public IEnumerator GuideMatching() {
 			}
 		}
 		
-		Vector3 reval_index = new Vector3();
+		Vector3 nearestIdx = new Vector3();
 		
 		if (max_point_objects.Count > 0) {
 			
@@ -1628,7 +1626,7 @@ public IEnumerator GuideMatching() {
 				}
 			}
 			if (dist_block_idx.x >= 0) {
-				reval_index = dist_block_idx;
+				nearestIdx = dist_block_idx;
 				boards[(int)dist_block_idx.x, (int)dist_block_idx.y].GetBlock().ActiveAroundAdd();
 				boards[(int)dist_block_idx.x, (int)dist_block_idx.y].GetBlock().OnEffect(true);
 				isBreak = true;
@@ -1645,10 +1643,9 @@ public IEnumerator GuideMatching() {
 				AudioManager.GetSharedInstance().PlaySimpleSound("Sounds/SFX/BAP_GAME_Balloontastic", 1.0f );
 				balloonTasticFx.SetActive(true);
 				
-				float endTime = 0;
 				// The length of the Spine animation is read so the effect can be hidden exactly
 				// when it ends.
-				endTime = balloonTasticFx.GetComponent<Spine.Unity.SkeletonAnimation>().state.SetAnimation(0, "balloontastic", false).endTime;
+				float endTime = balloonTasticFx.GetComponent<Spine.Unity.SkeletonAnimation>().state.SetAnimation(0, "balloontastic", false).endTime;
 				
 				yield return new WaitForSeconds(1.0f);
 
@@ -1720,7 +1717,6 @@ public IEnumerator GuideMatching() {
 	
 	IEnumerator ProcessSkill() {
 		Character character = StageManager.GetInstance().character;
-		PublicEnums.STAGESTATE stageState = StageManager.GetInstance().GetState();
 		
 		// A full gauge plays the skill intro and arms the skill. The turn then waits for the
 		// player's tap in Update instead of going on to obstacles.
@@ -1983,10 +1979,10 @@ public IEnumerator GuideMatching() {
 				if (lastBlock != null) {
 					float xPos = 0;
 					if (type == PublicEnums.BOARDTYPE.OilLeft) {
-						xPos = -86;
+						xPos = -BOARDSIZE;
 					}
 					else if (type == PublicEnums.BOARDTYPE.OilRight) {
-						xPos = 86;
+						xPos = BOARDSIZE;
 					}
 					lastBlock.StartScaleEffect();
 					lastBlock.transform.localPosition = _oilBoardsGroup[i][0].transform.localPosition - new Vector3(xPos, 0);
@@ -2052,7 +2048,7 @@ public IEnumerator GuideMatching() {
 		int idxX = (int)boardIdx.x;
 		int idxY = (int)boardIdx.y;
 		
-		int isRepeatCount = 0;
+		int childFillCount = 0;
 		// The top call counts itself. Child calls were already counted by their parent.
 		if (!repeat) {
 			_processWaterRouterCount++;
@@ -2061,44 +2057,44 @@ public IEnumerator GuideMatching() {
 		// Only Basic cells listed in containIdx can turn. A cell already turned to NightSky no
 		// longer passes, so the fill stops there.
 		if (boards[idxX, idxY].GetType() == PublicEnums.BOARDTYPE.Basic && containIdx.Contains(boardIdx)) {
-			bool isCheck = false;
+			bool canTurnNightSky = false;
 			if (!boards[idxX, idxY].IsEmpty()) {
 				if (boards[idxX, idxY].gameObject.activeSelf) {
 					if (!boards[idxX, idxY].GetBlock().IsFixedBlockType() || boards[idxX, idxY].GetBlock().GetType() == PublicEnums.BLOCKTYPE.Box) {
-						isCheck = true;
+						canTurnNightSky = true;
 					}
 				}
 			}
 			else {
-				isCheck = true;
+				canTurnNightSky = true;
 			}		
 			
-			if (isCheck) {
+			if (canTurnNightSky) {
 				boards[idxX, idxY].SetType(PublicEnums.BOARDTYPE.NightSky);
 				
 				if (idxX - 1 >= 0 && boards[idxX - 1, idxY] != null && boards[idxX - 1, idxY].gameObject.activeSelf) {
 					_processWaterRouterCount++;
 					yield return new WaitForSeconds(0.05f);
 					StartCoroutine( FillNightSky(new Vector2(idxX - 1, idxY), containIdx, true));
-					isRepeatCount++;
+					childFillCount++;
 				}
 				if (idxX + 1 < _boardWidth && boards[idxX + 1, idxY] != null && boards[idxX + 1, idxY].gameObject.activeSelf) {
 					_processWaterRouterCount++;
 					yield return new WaitForSeconds(0.05f);
 					StartCoroutine(FillNightSky(new Vector2(idxX + 1, idxY), containIdx, true));
-					isRepeatCount++;
+					childFillCount++;
 				}
 				if (idxY - 1 >= 0 && boards[idxX, idxY - 1] != null && boards[idxX, idxY - 1].gameObject.activeSelf ) {
 					_processWaterRouterCount++;
 					yield return new WaitForSeconds(0.05f);
 					StartCoroutine(FillNightSky(new Vector2(idxX, idxY - 1), containIdx, true));
-					isRepeatCount++;
+					childFillCount++;
 				}
 				if (idxY + 1 < _boardHeight && boards[idxX, idxY + 1] != null && boards[idxX, idxY + 1].gameObject.activeSelf ) {
 					_processWaterRouterCount++;
 					yield return new WaitForSeconds(0.05f);
 					StartCoroutine(FillNightSky(new Vector2(idxX, idxY + 1), containIdx, true));
-					isRepeatCount++;
+					childFillCount++;
 				}
 				
 			}
@@ -2151,8 +2147,7 @@ public IEnumerator GuideMatching() {
 		List<Vector2> containIdx = new List<Vector2>();
 		
 		for (int i = 0; i < boardIdxList.Count; i++) {
-			bool isCheck = IsAroundNightSky( boardIdxList[i] );
-			if (isCheck) {
+			if (IsAroundNightSky( boardIdxList[i] )) {
 				containIdx.Add(boardIdxList[i]);
 			}
 		}
@@ -2168,7 +2163,7 @@ public IEnumerator GuideMatching() {
 	/// is no longer armed.
 	/// </summary>
 	public IEnumerator OnSkillEffect(PublicEnums.BLOCKTYPE beforeType = PublicEnums.BLOCKTYPE.Empty) {
-		PublicEnums.BLOCKTYPE ransomType = PublicEnums.BLOCKTYPE.Empty;
+		PublicEnums.BLOCKTYPE skillType = PublicEnums.BLOCKTYPE.Empty;
 		if ( !StageManager.GetInstance().character.isActiveSkill ) {
 			yield break;
 		}
@@ -2176,13 +2171,13 @@ public IEnumerator GuideMatching() {
 		for (int i = 1; i < 6; i++ ) {
 			if ( GetCountBlockByType( (PublicEnums.BLOCKTYPE)i ) > 0 ) {
 				if ( (int)beforeType < i ) {
-					ransomType = (PublicEnums.BLOCKTYPE)i;
+					skillType = (PublicEnums.BLOCKTYPE)i;
 					break;
 				}
 				else if (i == 5) {
 					for (int j = 1; j < 6; j++) {
 						if (GetCountBlockByType( (PublicEnums.BLOCKTYPE)j ) > 0) {
-							ransomType = (PublicEnums.BLOCKTYPE)j;
+							skillType = (PublicEnums.BLOCKTYPE)j;
 							break;
 						}
 					}
@@ -2191,10 +2186,10 @@ public IEnumerator GuideMatching() {
 		}
 		// Fallback when nothing after beforeType was found: it takes the lowest colour present. If
 		// none is present it stays 0 (Empty).
-		if ((int)ransomType == 0) {
+		if (skillType == PublicEnums.BLOCKTYPE.Empty) {
 			for (int i = 1; i < 6; i++) {
 				if (GetCountBlockByType( (PublicEnums.BLOCKTYPE)i ) > 0) {
-					ransomType = (PublicEnums.BLOCKTYPE)i;
+					skillType = (PublicEnums.BLOCKTYPE)i;
 					break;
 				}
 			}
@@ -2207,7 +2202,7 @@ public IEnumerator GuideMatching() {
 						Block block = boards[x, y].GetBlock();
 						PublicEnums.BLOCKTYPE blockType = block.GetType();
 						
-						if (blockType != ransomType) {
+						if (blockType != skillType) {
 							boards[x, y].OnAlphaEffect(true);
 						}
 						else {
@@ -2223,9 +2218,9 @@ public IEnumerator GuideMatching() {
 		
 		yield return new WaitForSeconds(0.08f);
 		AudioManager.GetSharedInstance().PlaySimpleSound("Sounds/SFX/BAP_GAME_SkillSelect", 1.0f);
-		StageManager.GetInstance().character.blockType = ransomType;
+		StageManager.GetInstance().character.blockType = skillType;
 		yield return new WaitForSeconds(0.7f);
-		StartCoroutine (OnSkillEffect(ransomType) );
+		StartCoroutine (OnSkillEffect(skillType) );
 	}
 	
 	/// <summary>
@@ -2341,7 +2336,7 @@ public IEnumerator GuideMatching() {
 	/// </summary>
 	public PublicEnums.BLOCKTYPE EnabledBlockType(bool isOnlyBasicBlock = true, bool exceptEmptyBlock=false) {
 		List<PublicEnums.BLOCKTYPE> blockList = new List<PublicEnums.BLOCKTYPE>();
-		Dictionary<int, int> enabledType = new Dictionary<int, int>();
+		Dictionary<int, int> typeCounts = new Dictionary<int, int>();
 		
 		List<int> blockRatio = StageManager.GetInstance().blockRatio;
 		
@@ -2349,11 +2344,11 @@ public IEnumerator GuideMatching() {
 			for (int y = 0; y < _boardHeight; y++) {
 				if (boards[x, y] != null && !boards[x, y].IsEmpty()) {
 					PublicEnums.BLOCKTYPE type = boards[x, y].GetBlock().GetType();
-					if (!enabledType.ContainsKey((int)type)) {
-						enabledType.Add((int)type, 1);
+					if (!typeCounts.ContainsKey((int)type)) {
+						typeCounts.Add((int)type, 1);
 					}
 					else {
-						enabledType[(int)type]++;
+						typeCounts[(int)type]++;
 					}
 				}
 			}
@@ -2368,32 +2363,32 @@ public IEnumerator GuideMatching() {
 			if (isOnlyBasicBlock && i > 5) {
 				continue;
 			}
-			int ratio = i;
+			int typeValue = i;
 			if (i > 5) {   // 6 -> cloud
 				if (i == 6) {
-					ratio = 11; //  skip fence
+					typeValue = 11; //  skip fence
 				}
 			}
-			if (enabledType.ContainsKey(ratio)) {
-				if (enabledType[ratio] < blockRatio[i]) {
+			if (typeCounts.ContainsKey(typeValue)) {
+				if (typeCounts[typeValue] < blockRatio[i]) {
 					if (exceptEmptyBlock) {
-						if (ratio != 0) {
-							blockList.Add( (PublicEnums.BLOCKTYPE)ratio );
+						if (typeValue != 0) {
+							blockList.Add( (PublicEnums.BLOCKTYPE)typeValue );
 						}
 					}
 					else {
-						blockList.Add( (PublicEnums.BLOCKTYPE)ratio );
+						blockList.Add( (PublicEnums.BLOCKTYPE)typeValue );
 					}
 				}
 			}
 			else {
 				if (exceptEmptyBlock) {
-					if (ratio != 0) {
-						blockList.Add( (PublicEnums.BLOCKTYPE)ratio );
+					if (typeValue != 0) {
+						blockList.Add( (PublicEnums.BLOCKTYPE)typeValue );
 					}
 				}
 				else {
-					blockList.Add( (PublicEnums.BLOCKTYPE)ratio );
+					blockList.Add( (PublicEnums.BLOCKTYPE)typeValue );
 				}
 			}
 		}
@@ -2427,7 +2422,7 @@ public IEnumerator GuideMatching() {
 	public float GetMinY() {
 		// Bottom edge: top row position minus height times the 85 row pitch. For example height 9
 		// gives 344 - 765 = -421.
-		int y_pos = _boardHeight % 2 == 0 ? 76 * (_boardHeight / 2) : 86 * (_boardHeight / 2);
+		int y_pos = _boardHeight % 2 == 0 ? 76 * (_boardHeight / 2) : BOARDSIZE * (_boardHeight / 2);
 		y_pos -= (85 * _boardHeight);
 		return y_pos;
 	}
