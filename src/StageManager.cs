@@ -102,7 +102,7 @@ public class StageManager : MonoBehaviour
         if(GameData._selectedStageIndex == 0)
             StartCoroutine(LoadStageData(1));
         else      
-            StartCoroutine(LoadStageData(GameData._selectedPackIndex * 80 + GameData._selectedStageIndex));
+            StartCoroutine(LoadStageData(GameData._selectedPackIndex * GameData._maxPackStage + GameData._selectedStageIndex));
     
         StartCoroutine(PlayBgm());
     }
@@ -191,9 +191,9 @@ public class StageManager : MonoBehaviour
                     StageManager.GetInstance().OpenGetItemPopup();
                 });
                 AdmobManager.GetSharedInstance().ShowRewardVideo();
-                JsonObject obj = new JsonObject();
-                obj.set("is_show", true);
-                NAnalytics.GetSharedInstance().Set("item_ad_show", obj);
+                JsonObject parametersJsonInfo = new JsonObject();
+                parametersJsonInfo.set("is_show", true);
+                NAnalytics.GetSharedInstance().Set("item_ad_show", parametersJsonInfo);
                 this.StopRadialSlideUI();
             }
         );
@@ -205,7 +205,7 @@ public class StageManager : MonoBehaviour
         #region CountDown ADItemButton
         // Stage numbers combine as pack*80+stage. Ad booster offers start from stage 11 and appear
         // at most once per scene, because of isGetItemByAd.
-        if(!isGetItemByAd && (GameData._selectedPackIndex * 80 + GameData._selectedStageIndex) >= 11)
+        if(!isGetItemByAd && (GameData._selectedPackIndex * GameData._maxPackStage + GameData._selectedStageIndex) >= 11)
             if((_stageState == PublicEnums.STAGESTATE.Drawable || _stageState == PublicEnums.STAGESTATE.CheckMatching || _stageState == PublicEnums.STAGESTATE.Moveable) && Time.timeScale != 0.0f)
             {
                 DateTime endTime = DateTime.Now;
@@ -265,7 +265,7 @@ public class StageManager : MonoBehaviour
         // This runs once per scene, guarded by isRepositionTopUI, so the 93-unit shift is never
         // applied twice.
         isRepositionTopUI = true;
-        GameObject.Find("AdImage").gameObject.SetActive(false);
+        GameObject.Find("AdImage").SetActive(false);
     }
 
     public void ResetTopUIPosition()
@@ -275,7 +275,7 @@ public class StageManager : MonoBehaviour
             var TopUI = GameObject.Find("TopUI");
             TopUI.transform.localPosition += new Vector3(0, 93.0f);
             isRepositionTopUI = true;
-            GameObject.Find("AdImage").gameObject.SetActive(false);
+            GameObject.Find("AdImage").SetActive(false);
         }
     }
 
@@ -334,7 +334,7 @@ public class StageManager : MonoBehaviour
         });
 
         // 튜토리얼
-        TutorialManager.GetSharedInstance().InitTutorial(GameData._selectedPackIndex * 80 + GameData._selectedStageIndex);
+        TutorialManager.GetSharedInstance().InitTutorial(GameData._selectedPackIndex * GameData._maxPackStage + GameData._selectedStageIndex);
     }
 
     public void TutorialPopupActiveBoard()
@@ -382,7 +382,7 @@ public class StageManager : MonoBehaviour
         _missionIdx.Clear();
 
         // mission clear
-        for(int i=0; i<4; i++)
+        for(int i=0; i<MAXMISSION; i++)
         {
             _missionCount[i] = 0;
             _missionText[i] = null;
@@ -478,25 +478,24 @@ public class StageManager : MonoBehaviour
         // move counting text init
         GameObject topUI = GameObject.Find("TopUI");
 
-        for(int i=0; i<4; i++)
+        for(int i=0; i<MAXMISSION; i++)
         {
-            var obj = _missionObject[i];
-            obj.SetActive(false);
+            _missionObject[i].SetActive(false);
         }
 
         // mission counting text init
         for (int i = 0; i < _mission.Count; i++)
         {
-            GameObject obj = _missionObject[idx];
+            GameObject missionObject = _missionObject[idx];
             if(_mission[i] > 0)
             {
                 // 텍스트 초기화
-                Text text = obj.transform.FindChild("Text_Count").GetComponent<Text>();
-                Image img = obj.transform.FindChild("Image").GetComponent<Image>();
+                Text text = missionObject.transform.FindChild("Text_Count").GetComponent<Text>();
+                Image img = missionObject.transform.FindChild("Image").GetComponent<Image>();
                 text.text = _mission[i].ToString();
 
                 PublicEnums.MISSIONTYPE missionType = (PublicEnums.MISSIONTYPE)i;
-                img.sprite = GetMissionImage((PublicEnums.MISSIONTYPE)missionType);
+                img.sprite = GetMissionImage(missionType);
                 img.SetNativeSize();
 
                 if(missionType == PublicEnums.MISSIONTYPE.NightSky)
@@ -512,15 +511,15 @@ public class StageManager : MonoBehaviour
                 idx++;
 
                 // 활성화
-                obj.SetActive(true);
+                missionObject.SetActive(true);
             }
             else
             {
-                obj.transform.FindChild("Text_Count").GetComponent<Text>().text = "0";
-                obj.SetActive(false);
+                missionObject.transform.FindChild("Text_Count").GetComponent<Text>().text = "0";
+                missionObject.SetActive(false);
             }
 
-            if(idx >= 4)
+            if(idx >= MAXMISSION)
                 break;
         }
 
@@ -550,8 +549,8 @@ public class StageManager : MonoBehaviour
             }
         }
 
-        GameObject _moveCounting = topUI.transform.FindChild("Move").gameObject;
-        _moveText = _moveCounting.transform.FindChild("Text").GetComponent<Text>();
+        GameObject moveUI = topUI.transform.FindChild("Move").gameObject;
+        _moveText = moveUI.transform.FindChild("Text").GetComponent<Text>();
         _moveText.text = _moveCount.ToString();
 
         // reset stage
@@ -559,7 +558,7 @@ public class StageManager : MonoBehaviour
 
         // 스테이지 시작 하는 팝업 활성화
         // 리뷰 요청 팝업
-        if((GameData._selectedPackIndex * 80 + GameData._selectedStageIndex) == 11 && !PlayerPrefs.HasKey("IsReview"))
+        if((GameData._selectedPackIndex * GameData._maxPackStage + GameData._selectedStageIndex) == 11 && !PlayerPrefs.HasKey("IsReview"))
         {
             PlayerPrefs.SetInt("IsReview", 1);
 
@@ -978,20 +977,20 @@ public class StageManager : MonoBehaviour
             Animation animation = _missionText[idx].transform.parent.GetComponent<Animation>();
             animation.Play();
 
-            int missionText = int.Parse(_missionText[idx].text);
-            missionText -= 1;
+            int shownCount = int.Parse(_missionText[idx].text);
+            shownCount -= 1;
 
-            if(missionText < 0)
-                missionText = 0;
+            if(shownCount < 0)
+                shownCount = 0;
 
-            _missionText[idx].text = missionText.ToString();
+            _missionText[idx].text = shownCount.ToString();
         }
         _activeMissionAniCount--;
     }
 
     public void ResetMissionAnimation()
     {
-        for(int i=0; i<4; i++)
+        for(int i=0; i<MAXMISSION; i++)
         {
             if(_missionObject[i].activeSelf)
             {
@@ -1008,8 +1007,8 @@ public class StageManager : MonoBehaviour
         // first.
         int idx = _missionIdx[type];
         Vector3 startPos = _missionText[idx].transform.parent.localPosition + _missionText[idx].transform.parent.parent.localPosition;
-        Vector3 screenPos = _missionText[idx].transform.parent.parent.parent.TransformPoint(startPos);
-        return screenPos;
+        Vector3 worldPos = _missionText[idx].transform.parent.parent.parent.TransformPoint(startPos);
+        return worldPos;
     }
     #endregion
 
@@ -1397,9 +1396,9 @@ public class StageManager : MonoBehaviour
 
                     GameDataManager.GetSharedInstance().SaveUseItem(PublicEnums.ITEMTYPE.RemoveOne);
 
-                	JsonObject obj = new JsonObject();
-                    obj.set("item_type", "remove");
-                    NAnalytics.GetSharedInstance().Set("use_item", obj);
+                	JsonObject parametersJsonInfo = new JsonObject();
+                    parametersJsonInfo.set("item_type", "remove");
+                    NAnalytics.GetSharedInstance().Set("use_item", parametersJsonInfo);
 
                     for(int i=0; i<3; i++)
                     {
@@ -1463,9 +1462,9 @@ public class StageManager : MonoBehaviour
 
                     GameDataManager.GetSharedInstance().SaveUseItem(PublicEnums.ITEMTYPE.HorizontalUpgrade);
 
-                	JsonObject obj = new JsonObject();
-                    obj.set("item_type", "upgrade");
-                    NAnalytics.GetSharedInstance().Set("use_item", obj);
+                	JsonObject parametersJsonInfo = new JsonObject();
+                    parametersJsonInfo.set("item_type", "upgrade");
+                    NAnalytics.GetSharedInstance().Set("use_item", parametersJsonInfo);
 
                     for(int i=0; i<3; i++)
                     {
@@ -1507,9 +1506,9 @@ public class StageManager : MonoBehaviour
 
                     GameDataManager.GetSharedInstance().SaveUseItem(PublicEnums.ITEMTYPE.VerticalPaint);
 
-                	JsonObject obj = new JsonObject();
-                    obj.set("item_type", "paint");
-                    NAnalytics.GetSharedInstance().Set("use_item", obj);
+                	JsonObject parametersJsonInfo = new JsonObject();
+                    parametersJsonInfo.set("item_type", "paint");
+                    NAnalytics.GetSharedInstance().Set("use_item", parametersJsonInfo);
 
                     for(int i=0; i<3; i++)
                     {
@@ -1613,7 +1612,7 @@ public class StageManager : MonoBehaviour
                 loadingImage.CrossFadeAlpha(1, 0.3f, false);
                 GameDataManager.GetSharedInstance().LoadStageData(GameData._selectedPackIndex, GameData._selectedStageIndex, () => 
                 {
-                    AsyncOperation asyncOperation = SceneManager.LoadSceneAsync("GameScene");
+                    SceneManager.LoadSceneAsync("GameScene");
                 });
             }
             else
@@ -1640,7 +1639,7 @@ public class StageManager : MonoBehaviour
             loadingImage.CrossFadeAlpha(1, 0.3f, false);
             GameDataManager.GetSharedInstance().LoadStageData(GameData._selectedPackIndex, GameData._selectedStageIndex, () => 
             {
-                AsyncOperation asyncOperation = SceneManager.LoadSceneAsync("GameScene");
+                SceneManager.LoadSceneAsync("GameScene");
             });
         }
     }
@@ -1686,9 +1685,9 @@ public class StageManager : MonoBehaviour
         // "not watched" outcome.
         if(_radialSlideUI.activeInHierarchy)
         {
-            JsonObject obj = new JsonObject();
-            obj.set("is_show", false);
-            NAnalytics.GetSharedInstance().Set("item_ad_show", obj);
+            JsonObject parametersJsonInfo = new JsonObject();
+            parametersJsonInfo.set("is_show", false);
+            NAnalytics.GetSharedInstance().Set("item_ad_show", parametersJsonInfo);
         }
 
         _radialSlideUI.SetActive(false);
