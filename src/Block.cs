@@ -204,32 +204,32 @@ public class Block : MonoBehaviour
 		var trigger = gameObject.AddComponent<EventTrigger>();
 
 		// 실제 동작할 이벤트 설정
-		var entry = new EventTrigger.Entry();
+		var beginDragEntry = new EventTrigger.Entry();
 		// Drag events and pointer down/up events both go to the same handlers, so a tap without
 		// any drag still starts and ends a line.
-		entry.eventID = EventTriggerType.BeginDrag;
-		entry.callback.AddListener((eventdata) => { BeginDrag(); });
-		trigger.triggers.Add(entry);
+		beginDragEntry.eventID = EventTriggerType.BeginDrag;
+		beginDragEntry.callback.AddListener((eventdata) => { BeginDrag(); });
+		trigger.triggers.Add(beginDragEntry);
 
-		var entry2 = new EventTrigger.Entry();
-		entry2.eventID = EventTriggerType.EndDrag;
-		entry2.callback.AddListener((eventdata) => { EndDrag(); });
-		trigger.triggers.Add(entry2);
+		var endDragEntry = new EventTrigger.Entry();
+		endDragEntry.eventID = EventTriggerType.EndDrag;
+		endDragEntry.callback.AddListener((eventdata) => { EndDrag(); });
+		trigger.triggers.Add(endDragEntry);
 
-		var entry3 = new EventTrigger.Entry();
-		entry3.eventID = EventTriggerType.PointerEnter;
-		entry3.callback.AddListener((eventdata) => { OnEnter(); });
-		trigger.triggers.Add(entry3);
+		var pointerEnterEntry = new EventTrigger.Entry();
+		pointerEnterEntry.eventID = EventTriggerType.PointerEnter;
+		pointerEnterEntry.callback.AddListener((eventdata) => { OnEnter(); });
+		trigger.triggers.Add(pointerEnterEntry);
 
-		var entry4 = new EventTrigger.Entry();
-		entry4.eventID = EventTriggerType.PointerDown;
-		entry4.callback.AddListener((eventdata) => { BeginDrag(); });
-		trigger.triggers.Add(entry4);
+		var pointerDownEntry = new EventTrigger.Entry();
+		pointerDownEntry.eventID = EventTriggerType.PointerDown;
+		pointerDownEntry.callback.AddListener((eventdata) => { BeginDrag(); });
+		trigger.triggers.Add(pointerDownEntry);
 
-		var entry5 = new EventTrigger.Entry();
-		entry5.eventID = EventTriggerType.PointerUp;
-		entry5.callback.AddListener((eventdata) => { EndDrag(); });
-		trigger.triggers.Add(entry5);
+		var pointerUpEntry = new EventTrigger.Entry();
+		pointerUpEntry.eventID = EventTriggerType.PointerUp;
+		pointerUpEntry.callback.AddListener((eventdata) => { EndDrag(); });
+		trigger.triggers.Add(pointerUpEntry);
 
 		// The point badge is moved under the board's top group so it draws above neighbouring
 		// blocks. From then on it no longer follows this block's transform.
@@ -244,7 +244,7 @@ public class Block : MonoBehaviour
             // Top부터 Reserve 낙하 시작
             int index = _dropPositions.Count - 1;
 
-            float yMovex = 0f;
+            float yMove = 0f;
 
 			float xMove = _dropPositions[index].x - transform.localPosition.x;	
 
@@ -254,21 +254,21 @@ public class Block : MonoBehaviour
 				// The fall speed grows with the distance left. For example, 100 units above the
 				// target gives -500 - 500 = -1000 units per second, and the speed drops toward
 				// -500 as the block closes in.
-				yMovex = -500f - 5f * (transform.localPosition.y - _dropPositions[index].y);
+				yMove = -500f - 5f * (transform.localPosition.y - _dropPositions[index].y);
 			}
 			else if (BoardController.GetInstance().gameMode == PublicEnums.GAMEMODE.BlockUp)
 			{
 				// In BlockUp mode the block rises. The term uses the ratio of target y to current
 				// y rather than the distance. For example, target -200 and current -400 gives 500
 				// - 5 * 0.5 = 497.5 units per second.
-				yMovex = 500f - 5f * (_dropPositions[index].y / transform.localPosition.y);
+				yMove = 500f - 5f * (_dropPositions[index].y / transform.localPosition.y);
 			}
 
 			// Vertical movement is skipped only on an exact match. Otherwise the arrival check
 			// below snaps the block onto the target.
 			if (_dropPositions[index].y != transform.localPosition.y)
 			{
-				transform.localPosition += new Vector3(0f, yMovex * Time.smoothDeltaTime);
+				transform.localPosition += new Vector3(0f, yMove * Time.smoothDeltaTime);
 			}
 
 			// Sideways movement adds a fixed 480 units per second on top of the gap itself. The
@@ -276,29 +276,29 @@ public class Block : MonoBehaviour
 			if (xMove < 0f)
 			{
 				xMove += -480f;
-				float xMovex = xMove * Time.smoothDeltaTime;
+				float xStep = xMove * Time.smoothDeltaTime;
 
-				if (transform.localPosition.x + xMovex < _dropPositions[index].x)
+				if (transform.localPosition.x + xStep < _dropPositions[index].x)
 				{
 					transform.localPosition = new Vector3(_dropPositions[index].x, transform.localPosition.y);
 				}
 				else
 				{
-					transform.localPosition += new Vector3(xMovex, 0f);
+					transform.localPosition += new Vector3(xStep, 0f);
 				}
 			}
 			if (xMove > 0f)
 			{
 				xMove += 480f;
-				float xMovex = xMove * Time.smoothDeltaTime;
+				float xStep = xMove * Time.smoothDeltaTime;
 
-				if (transform.localPosition.x + xMovex > _dropPositions[index].x)
+				if (transform.localPosition.x + xStep > _dropPositions[index].x)
 				{
 					transform.localPosition = new Vector3(_dropPositions[index].x, transform.localPosition.y);
 				}
 				else
 				{
-					transform.localPosition += new Vector3(xMovex, 0f);
+					transform.localPosition += new Vector3(xStep, 0f);
 				}
 			}
 
@@ -416,13 +416,13 @@ public class Block : MonoBehaviour
 	    }      
 	}
 
-	public void AddDropPosition(Vector3 positions, Vector2 indexs)
+	public void AddDropPosition(Vector3 position, Vector2 boardIndex)
 	{
         // Each new target goes to the front, but FixedUpdate always works on the last index, so
         // targets are reached in the order they were added. The block index list must stay the
         // same length and order as the position list.
-        _dropPositions.Insert(0, positions);
-		_dropIndexs.Insert(0, indexs);
+        _dropPositions.Insert(0, position);
+		_dropIndexs.Insert(0, boardIndex);
 	}
 
     public void SetIdx(int x, int y)
@@ -1229,7 +1229,7 @@ public class Block : MonoBehaviour
     {
 		// Empty with no hidden colour, boxes, and fixed types other than cage, eagle and dark
 		// cloud maker cannot take points.
-		if ((int)_blockType == 0 && (int)_subType == 0 ||
+		if (_blockType == PublicEnums.BLOCKTYPE.Empty && _subType == PublicEnums.BLOCKTYPE.Empty ||
 		    (IsFixedBlockType () && _blockType != PublicEnums.BLOCKTYPE.Fence && _blockType != PublicEnums.BLOCKTYPE.Eagle && _blockType != PublicEnums.BLOCKTYPE.DarkCloudMaker) ||
 		    _blockType == PublicEnums.BLOCKTYPE.Box)
 			return false;
@@ -1240,7 +1240,7 @@ public class Block : MonoBehaviour
     public bool IsBasicBlockType()
     {
         // This depends on the enum order: every value from Empty to Red counts as a basic colour.
-        if((int)_blockType >= (int)PublicEnums.BLOCKTYPE.Empty && (int)_blockType <= (int)PublicEnums.BLOCKTYPE.Red)
+        if(_blockType >= PublicEnums.BLOCKTYPE.Empty && _blockType <= PublicEnums.BLOCKTYPE.Red)
         {
             return true;
         }
@@ -1486,10 +1486,10 @@ public class Block : MonoBehaviour
 		{
 			_upgradeEffect.SetActive(true);
 			var ani = _upgradeEffect.GetComponent<SkeletonAnimation>();
-			var playTime1 = ani.state.SetAnimation(0, "5grade_change_efx", false).endTime;
+			var effectEndTime = ani.state.SetAnimation(0, "5grade_change_efx", false).endTime;
 
 			// The upgrade object stays on for 0.2 s after its clip ends.
-			StartCoroutine(DelayCallback(playTime1 + 0.2f, () => {
+			StartCoroutine(DelayCallback(effectEndTime + 0.2f, () => {
 				_upgradeEffect.SetActive(false);
 			}));
 		}
