@@ -95,8 +95,7 @@ public class GameDataManager : MonoBehaviour
 
     public void SaveData()
     {
-        var playerStatistics = _playerStat;
-        var binary = ObjectToByteArray(playerStatistics);
+        var binary = ObjectToByteArray(_playerStat);
         var string64 = Convert.ToBase64String(binary);
 
         PlayerPrefs.SetString("StageClearState", string64);
@@ -165,10 +164,10 @@ public class GameDataManager : MonoBehaviour
 
         //Load Mission Data
 
-        var canvas = Resources.Load("Data/mission") as TextAsset;
+        var missionAsset = Resources.Load("Data/mission") as TextAsset;
         // Reads the bundled mission table; each array element is an int cast to a mission type,
         // one per stage index.
-        var jsondata = JsonArray.readFrom(canvas.text);
+        var jsondata = JsonArray.readFrom(missionAsset.text);
 
         _mainMissionData.Clear();
         for (var i = 0; i < jsondata.size(); i++)
@@ -542,12 +541,12 @@ public class GameDataManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Maps a stage's mission type to a chapter index; out-of-range stages and unlisted types give
-    /// 0.
+    /// Maps a stage's mission type to a mission icon index; out-of-range stages and unlisted
+    /// types give 0.
     /// </summary>
     public int GetMainMissionData(int stageIdx)
     {
-        var chapterIdx = 0;
+        var missionIconIdx = 0;
 
         if (stageIdx < _mainMissionData.Count)
         {
@@ -558,44 +557,44 @@ public class GameDataManager : MonoBehaviour
                 type == PublicEnums.MISSIONTYPE.Red ||
                 type == PublicEnums.MISSIONTYPE.Yellow)
             {
-                chapterIdx = 0;
+                missionIconIdx = 0;
             }
             else if (type == PublicEnums.MISSIONTYPE.Cloud)
             {
-                chapterIdx = 1;
+                missionIconIdx = 1;
             }
             else if (type == PublicEnums.MISSIONTYPE.Rock)
             {
-                chapterIdx = 2;
+                missionIconIdx = 2;
             }
             else if (type == PublicEnums.MISSIONTYPE.RedFish ||
                      type == PublicEnums.MISSIONTYPE.PurpleFish)
             {
-                chapterIdx = 3;
+                missionIconIdx = 3;
             }
             else if (type == PublicEnums.MISSIONTYPE.NightSky)
             {
-                chapterIdx = 4;
+                missionIconIdx = 4;
             }
             else if (type == PublicEnums.MISSIONTYPE.Cart)
             {
-                chapterIdx = 5;
+                missionIconIdx = 5;
             }
             else if (type == PublicEnums.MISSIONTYPE.Eagle)
             {
-                chapterIdx = 6;
+                missionIconIdx = 6;
             }
             else if (type == PublicEnums.MISSIONTYPE.DarkCloud)
             {
-                chapterIdx = 7;
+                missionIconIdx = 7;
             }
             else if (type == PublicEnums.MISSIONTYPE.DarkCloudMaker)
             {
-                chapterIdx = 8;
+                missionIconIdx = 8;
             }
         }
 
-        return chapterIdx;
+        return missionIconIdx;
     }
 
     /// <summary>
@@ -629,8 +628,7 @@ public class GameDataManager : MonoBehaviour
     /// </summary>
     public void OverwriteData(byte[] loadedData)
     {
-        var playerStat = (PlayerStatistics) ByteArrayToObject(loadedData);
-        _playerStat = playerStat;
+        _playerStat = (PlayerStatistics) ByteArrayToObject(loadedData);
 
         //pack count changed(add) then Set
         if (_playerStat._chapterClearStateList.Count < MenuSceneManager._chapterStageCount.Length)
@@ -677,8 +675,7 @@ public class GameDataManager : MonoBehaviour
             binaryFormatter.Binder = new PlayerStatisticsBinder();
             memoryStream.Write(arrBytes, 0, arrBytes.Length);
             memoryStream.Seek(0, SeekOrigin.Begin);
-            var obj = binaryFormatter.Deserialize(memoryStream);
-            return obj;
+            return binaryFormatter.Deserialize(memoryStream);
         }
     }
 
@@ -709,11 +706,11 @@ public class GameDataManager : MonoBehaviour
         }
     }
 
-    private void PostGameData(string hostname, string appKey, string userName, string gameData,
+    private void PostGameData(string url, string appKey, string userName, string gameData,
         VoidCallback successCallback, VoidCallback failedCallback)
     {
         // Appending the current second varies the URL to reduce cached responses.
-        hostname = hostname + "?dnl=" + DateTime.Now.Second;
+        url = url + "?dnl=" + DateTime.Now.Second;
 
         var contents = new JsonObject();
         contents.add("appkey", appKey);
@@ -727,7 +724,7 @@ public class GameDataManager : MonoBehaviour
         headers.Add("Cache-Control", "no-store");
 
         var requestData = System.Text.Encoding.UTF8.GetBytes(contents.ToString());
-        StartCoroutine(AsyncProtocol(hostname, headers, requestData, successCallback, failedCallback));
+        StartCoroutine(AsyncProtocol(url, headers, requestData, successCallback, failedCallback));
     }
 
     private IEnumerator AsyncProtocol(string connectUrl, Dictionary<string, string> header, byte[] body,
@@ -764,10 +761,10 @@ public class GameDataManager : MonoBehaviour
 
     public void LoadGameDataFromServer(ByteCallback successCallback, VoidCallback failedCallback)
     {
-        var hostname = _serverUrl;
+        var url = _serverUrl;
         var appKey = _serverAppKey;
 
-        hostname = hostname + "?dnl=" + DateTime.Now.Second;
+        url = url + "?dnl=" + DateTime.Now.Second;
 
         var contents = new JsonObject();
         contents.add("appkey", appKey);
@@ -795,7 +792,7 @@ public class GameDataManager : MonoBehaviour
         headers.Add("Cache-Control", "no-store");
 
         var requestData = System.Text.Encoding.UTF8.GetBytes(contents.ToString());
-        StartCoroutine(LoadAsyncProtocol(hostname, headers, requestData, successCallback, failedCallback));
+        StartCoroutine(LoadAsyncProtocol(url, headers, requestData, successCallback, failedCallback));
     }
 
     private IEnumerator LoadAsyncProtocol(string connectUrl, Dictionary<string, string> header, byte[] body,
@@ -852,7 +849,7 @@ public class GameDataManager : MonoBehaviour
     {
         // Stage files are numbered chapter times 80 plus stage, so chapter 2 stage 5 is
         // map165.json; this assumes at most 80 stages per chapter.
-        var path = "map" + (chapterIndex * 80 + stageIndex) + ".json";
+        var path = "map" + (chapterIndex * GameData._maxPackStage + stageIndex) + ".json";
         Debug.Log(path);
 
         // A random query value varies the URL to avoid cached maps.
@@ -883,11 +880,11 @@ public class GameDataManager : MonoBehaviour
         {
             _stageData = www.text;
             Debug.Log("Get Map Data Success!");
-            WriteFile(chapterIndex * 80 + stageIndex, _stageData);
+            WriteFile(chapterIndex * GameData._maxPackStage + stageIndex, _stageData);
         }
         else
         {
-            _stageData = ReadFile(chapterIndex * 80 + stageIndex);
+            _stageData = ReadFile(chapterIndex * GameData._maxPackStage + stageIndex);
             Debug.Log(_stageData);
         }
 
@@ -902,9 +899,9 @@ public class GameDataManager : MonoBehaviour
         var path = Application.persistentDataPath + "/map" + stageIndex + ".json";
 
         var fs = new FileStream(path, FileMode.Create, FileAccess.Write);
-        var sr = new StreamWriter(fs);
-        sr.WriteLine(mapData);
-        sr.Close();
+        var sw = new StreamWriter(fs);
+        sw.WriteLine(mapData);
+        sw.Close();
         fs.Close();
     }
 
@@ -933,8 +930,8 @@ public class GameDataManager : MonoBehaviour
         {
             Debug.Log("Read Failed");
             // With no cached file, uses the map bundled in Resources under the same number.
-            var canvas = Resources.Load("Data/map" + stageIndex) as TextAsset;
-            return canvas.text;
+            var mapAsset = Resources.Load("Data/map" + stageIndex) as TextAsset;
+            return mapAsset.text;
         }
     }
 }
