@@ -49,10 +49,10 @@ public class LineController : MonoBehaviour
 		TriggerEndDragRef.callback.AddListener((eventdata) => { this.EndDrag(); });
 		TriggerRef.triggers.Add(TriggerEndDragRef);
 
-		EventTrigger.Entry TriggerDragRef = new EventTrigger.Entry();
-		TriggerDragRef.eventID = EventTriggerType.PointerDown;
-		TriggerDragRef.callback.AddListener((eventdata) => { this.OnBeginDrag(); });
-		TriggerRef.triggers.Add(TriggerDragRef);
+		EventTrigger.Entry TriggerPointerDownRef = new EventTrigger.Entry();
+		TriggerPointerDownRef.eventID = EventTriggerType.PointerDown;
+		TriggerPointerDownRef.callback.AddListener((eventdata) => { this.OnBeginDrag(); });
+		TriggerRef.triggers.Add(TriggerPointerDownRef);
 
 		EventTrigger.Entry TriggerPointUpRef = new EventTrigger.Entry();
 		TriggerPointUpRef.eventID = EventTriggerType.PointerUp;
@@ -90,9 +90,6 @@ public class LineController : MonoBehaviour
 		{
 			block.ActiveAnimation("0_test_block_fall");
 
-			Vector3 v = block.transform.position;
-			v = new Vector3(v.x, v.y);
-
 			_blocks.Add(block);
 
 			Vector2 idx = block.GetIdx();
@@ -119,30 +116,30 @@ public class LineController : MonoBehaviour
 		}
 		else
 		{
-			int count = _blocks.Count - 1;
+			int lastIndex = _blocks.Count - 1;
 
-			// With one block in the line, count is 0 and there is no earlier block to step back
+			// With one block in the line, lastIndex is 0 and there is no earlier block to step back
 			// to.
-			if (count > 0)
+			if (lastIndex > 0)
 			{
 				// Backtracking: the last block is dropped, and its line and any borrowed Empty
 				// colour are cleared before removal. The cursor then moves to the new tail.
-				if (_blocks[count - 1] == block)
+				if (_blocks[lastIndex - 1] == block)
 				{
-					_blocks[count - 1]._imageLine.Reset();
+					_blocks[lastIndex - 1]._imageLine.Reset();
 
-					_blocks[count]._imageLine.Reset();
-					_blocks[count].ResetLine();
+					_blocks[lastIndex]._imageLine.Reset();
+					_blocks[lastIndex].ResetLine();
 
-					if (_blocks[count].GetType() == PublicEnums.BLOCKTYPE.Empty)
+					if (_blocks[lastIndex].GetType() == PublicEnums.BLOCKTYPE.Empty)
 					{
-						_blocks[count].ResetEmptyColor();
+						_blocks[lastIndex].ResetEmptyColor();
 					}
 
-					_blocks.RemoveAt(count);
+					_blocks.RemoveAt(lastIndex);
 
-					// After RemoveAt, count - 1 is the index of the new last block.
-					Vector2 idx = _blocks[count - 1].GetIdx();
+					// After RemoveAt, lastIndex - 1 is the index of the new last block.
+					Vector2 idx = _blocks[lastIndex - 1].GetIdx();
 					currentX = (int)idx.x;
 					currentY = (int)idx.y;
 
@@ -156,11 +153,11 @@ public class LineController : MonoBehaviour
 					}
 					AudioManager.GetSharedInstance().PlaySimpleSound("Sounds/SFX/BAP_GAME_LineDraw", 1.0f, false);
 				}
-				else if (_blocks[count] == block)
+				else if (_blocks[lastIndex] == block)
 				{
-					_blocks[count]._imageLine.Reset();
+					_blocks[lastIndex]._imageLine.Reset();
 
-					Vector2 idx = _blocks[count].GetIdx();
+					Vector2 idx = _blocks[lastIndex].GetIdx();
 					currentX = (int)idx.x;
 					currentY = (int)idx.y;
 
@@ -207,7 +204,7 @@ public class LineController : MonoBehaviour
 			}
 			else
 			{
-				_blocks[count]._imageLine.Reset();
+				_blocks[lastIndex]._imageLine.Reset();
 			}
 		}	
 
@@ -284,17 +281,17 @@ public class LineController : MonoBehaviour
 					{
 						int count = _blocks.Count - 1;
 						_blocks[i].orderCount -= count;
-						bool isBox = _lastBlock == _blocks[i] ? true : false;
+						bool isLastBlock = _lastBlock == _blocks[i] ? true : false;
 
-						Block tempBlock = isMatchSquare ? _lastBlock : _blocks[_blocks.Count - 1];
-						if (tempBlock.GetSubType() == PublicEnums.BLOCKTYPE.AirBubble)
+						Block newBoxBlock = isMatchSquare ? _lastBlock : _blocks[_blocks.Count - 1];
+						if (newBoxBlock.GetSubType() == PublicEnums.BLOCKTYPE.AirBubble)
 						{
-							tempBlock.ShowHideBlock();
+							newBoxBlock.ShowHideBlock();
 						}
 
-						tempBlock.SetColorType(PublicEnums.BLOCKTYPE.Box);
-						tempBlock.InitBoxType(_blocks[i].GetSubType(), _blocks[i].orderCount);
-						if (isBox == false)
+						newBoxBlock.SetColorType(PublicEnums.BLOCKTYPE.Box);
+						newBoxBlock.InitBoxType(_blocks[i].GetSubType(), _blocks[i].orderCount);
+						if (isLastBlock == false)
 						{
 							_blocks[i].SetColorType(_blocks[i].GetSubType());
 						}
@@ -311,61 +308,61 @@ public class LineController : MonoBehaviour
 			}
 		}
 
-		float spawnValue = 0;
+		float cartDelay = 0;
 
-		float multiply = 0;
+		float score = 0;
 		// Score by length: 2→5, 3→10, 4→15, 5→25, 6→40, 7→60, 8→85, 9→120, and 10 or more →150. A
 		// closed loop adds 30, so a 4-block loop scores 45.
 		switch (_blocks.Count)
 		{
 			case 2:
-				multiply = 5;
+				score = 5;
 				break;
 
 			case 3:
-				multiply = 10;
+				score = 10;
 				break;
 
 			case 4:
-				multiply = 15;
+				score = 15;
 				break;
 
 			case 5:
-				multiply = 25;
+				score = 25;
 				break;
 
 			case 6:
-				multiply = 40;
+				score = 40;
 				break;
 
 			case 7:
-				multiply = 60;
+				score = 60;
 				break;
 
 			case 8:
-				multiply = 85;
+				score = 85;
 				break;
 
 			case 9:
-				multiply = 120;
+				score = 120;
 				break;
 		}
 
-		if (multiply == 0)
+		if (score == 0)
 		{
-			multiply = 150;
+			score = 150;
 		}
 
 		// The score popup appears at the loop block if there is one, otherwise at the line's end.
-		Vector3 tpos = (_lastBlock != null) ? _lastBlock.GetPosition() : _blocks[_blocks.Count - 1].GetPosition();
+		Vector3 scorePosition = (_lastBlock != null) ? _lastBlock.GetPosition() : _blocks[_blocks.Count - 1].GetPosition();
 
 		if (isMatchSquare)
 		{
-			multiply += 30;
+			score += 30;
 		}
 
 
-		StageManager.GetInstance().AddScore(multiply, tpos, true);
+		StageManager.GetInstance().AddScore(score, scorePosition, true);
 
 		StageManager.GetInstance().SetState(PublicEnums.STAGESTATE.CheckMatching);
 
@@ -373,23 +370,23 @@ public class LineController : MonoBehaviour
 		{
 			// The Cart delay grows with line length: 0.125 per block, so 4 blocks give 0.5. The
 			// same value is passed to the removal and drop coroutines.
-			spawnValue = 0.125f * _blocks.Count;
+			cartDelay = 0.125f * _blocks.Count;
 			Vector3 pos = _blocks[_blocks.Count - 1].transform.position;
 			for (int i = 0; i < _blocks.Count; i++)
 			{
 				PublicEnums.BLOCKTYPE type = _blocks[i].GetType();
-				int tvalue = _blocks[i].GetPoint();
+				int point = _blocks[i].GetPoint();
 
 				if (type != PublicEnums.BLOCKTYPE.Cart)
 				{
 					// Each non-Cart block animates along the rest of the line toward its end.
-					List<Vector3> posTemp = new List<Vector3>();
+					List<Vector3> pathPositions = new List<Vector3>();
 					for (int j = i + 1; j < _blocks.Count; j++)
 					{
-						posTemp.Add(_blocks[j].transform.position);
+						pathPositions.Add(_blocks[j].transform.position);
 					}
 
-					StartCoroutine(ObjectPool.GetInstance().InCartLineAnimation(_blocks[i].transform.localPosition, posTemp, type, tvalue));
+					StartCoroutine(ObjectPool.GetInstance().InCartLineAnimation(_blocks[i].transform.localPosition, pathPositions, type, point));
 				}
 			}
 		}
@@ -435,10 +432,10 @@ public class LineController : MonoBehaviour
 						{
 							lastRemoveValue -= _blocks[i].GetPoint();
 
-							bool refresh = _blocks[i].ProcessChangeInfo(lastRemoveValue, spawnValue);
+							bool refresh = _blocks[i].ProcessChangeInfo(lastRemoveValue, cartDelay);
 							if (refresh)
 							{
-								StartCoroutine(BoardController.GetInstance().RemoveBlockDelay(indexColumn, indexRow, spawnValue, null, true));
+								StartCoroutine(BoardController.GetInstance().RemoveBlockDelay(indexColumn, indexRow, cartDelay, null, true));
 							}
 						}
 						else
@@ -481,10 +478,10 @@ public class LineController : MonoBehaviour
 						{
 							lastRemoveValue -= _blocks[i].GetPoint();
 
-							bool refresh = _blocks[i].ProcessChangeInfo(lastRemoveValue, spawnValue);
+							bool refresh = _blocks[i].ProcessChangeInfo(lastRemoveValue, cartDelay);
 							if (refresh)
 							{
-								StartCoroutine(BoardController.GetInstance().RemoveBlockDelay(indexColumn, indexRow, spawnValue, null, true));
+								StartCoroutine(BoardController.GetInstance().RemoveBlockDelay(indexColumn, indexRow, cartDelay, null, true));
 							}
 						}
 						else
@@ -510,10 +507,10 @@ public class LineController : MonoBehaviour
 						{
 							// All-Empty line ending on a Cart: the Cart receives the line length
 							// minus one instead of a point sum.
-							bool refresh = _blocks[i].ProcessChangeInfo(_blocks.Count - 1, spawnValue);
+							bool refresh = _blocks[i].ProcessChangeInfo(_blocks.Count - 1, cartDelay);
 							if (refresh)
 							{
-								StartCoroutine(BoardController.GetInstance().RemoveBlockDelay(indexColumn, indexRow, spawnValue, null, true));
+								StartCoroutine(BoardController.GetInstance().RemoveBlockDelay(indexColumn, indexRow, cartDelay, null, true));
 							}
 						}
 						else
@@ -554,11 +551,11 @@ public class LineController : MonoBehaviour
 
 		if (BoardController.GetInstance().gameMode == PublicEnums.GAMEMODE.BlockDown)
 		{
-			StartCoroutine(BoardController.GetInstance().ProcessDrop(false, false, true, spawnValue));
+			StartCoroutine(BoardController.GetInstance().ProcessDrop(false, false, true, cartDelay));
 		}
 		else
 		{
-			StartCoroutine(BoardController.GetInstance().ProcessUp(false, false, true, spawnValue));
+			StartCoroutine(BoardController.GetInstance().ProcessUp(false, false, true, cartDelay));
 		}
 
 	}
