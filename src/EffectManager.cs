@@ -469,7 +469,7 @@ public class EffectManager : MonoBehaviour {	//싱글톤으로 구현되어 있�
 				_eaglePopFx[i].transform.localPosition = position;
 				_eaglePopFx[i].SetActive(true);
 				SkeletonAnimation sa = _eaglePopFx[i].GetComponent<SkeletonAnimation>();	//<- Crash Point
-				var entry = null as Spine.TrackEntry;
+				Spine.TrackEntry entry = null;
 				if(isBallonPop == true)
 				{
 					// The balloon variant loops, but it is still hidden after one loop's end time,
@@ -670,21 +670,21 @@ public class EffectManager : MonoBehaviour {	//싱글톤으로 구현되어 있�
 				newInstance = false;			
 				// Both child paths must exist under every combo object, and clones inherit them
 				// from _comboFx[0].
-				GameObject maxFive = _comboFx[i].transform.FindChild("Set/Image_Num1_9").gameObject;
+				GameObject oneToNineImage = _comboFx[i].transform.FindChild("Set/Image_Num1_9").gameObject;
 				GameObject ten = _comboFx[i].transform.FindChild("Set/Num_10").gameObject;
 
 				//메모리 낭비를 줄이기 위해 이미지 변경 내장 시스템 활용 붙여놓은 스크립트
 				if(comboCount == 10){
-					maxFive.SetActive(false);		//최대 콤보 변경
-					ten.gameObject.SetActive(true);	//10콤보 변경
+					oneToNineImage.SetActive(false);		//최대 콤보 변경
+					ten.SetActive(true);	//10콤보 변경
 				}
 				else
 				{
 					// comboCount indexes numberSprite directly, so any value other than 10 must be
 					// a valid index into that array.
-					maxFive.GetComponent<Image>().sprite = maxFive.GetComponent<SpriteSwap>().numberSprite[comboCount];
-					maxFive.GetComponent<Image> ().SetNativeSize ();
-					maxFive.SetActive (true);
+					oneToNineImage.GetComponent<Image>().sprite = oneToNineImage.GetComponent<SpriteSwap>().numberSprite[comboCount];
+					oneToNineImage.GetComponent<Image> ().SetNativeSize ();
+					oneToNineImage.SetActive (true);
 					ten.SetActive(false);
 				}
 
