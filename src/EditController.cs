@@ -95,16 +95,16 @@ public class EditController : MonoBehaviour
             dataList.add(missionIndex);
         }
 
-        string dictionaryPath_stream = "Assets/Resources/Data/mission.json";
+        string missionFilePath = "Assets/Resources/Data/mission.json";
         
         // The file is deleted first because OpenOrCreate does not truncate, so a shorter write
         // would leave old bytes behind.
-        if(File.Exists(dictionaryPath_stream))
+        if(File.Exists(missionFilePath))
         {
-            File.Delete(dictionaryPath_stream);
+            File.Delete(missionFilePath);
         }
         
-        FileStream stream = new FileStream (dictionaryPath_stream, FileMode.OpenOrCreate);
+        FileStream stream = new FileStream (missionFilePath, FileMode.OpenOrCreate);
         BinaryWriter writer = new BinaryWriter(stream);
         // Raw UTF-8 bytes are written with no BOM or length prefix, since
         // BinaryWriter.Write(byte[]) writes the array as it is.
@@ -170,12 +170,12 @@ public class EditController : MonoBehaviour
         buttonChangeState = GameObject.Find("EditerState");
         // Cycles the edit mode on pointer release rather than on press.
         buttonTrigger = buttonChangeState.AddComponent<EventTrigger>();
-        EventTrigger.Entry entryDown = new EventTrigger.Entry();
-        entryDown.eventID = EventTriggerType.PointerUp;
-        entryDown.callback.AddListener(
+        EventTrigger.Entry entryUp = new EventTrigger.Entry();
+        entryUp.eventID = EventTriggerType.PointerUp;
+        entryUp.callback.AddListener(
             (eventdata)=>{ this.ChangeType();}
         );
-        buttonTrigger.triggers.Add(entryDown);
+        buttonTrigger.triggers.Add(entryUp);
 
         _inputFileName = GameObject.Find("InputField").GetComponent<InputField>();
         _inputBoardX = GameObject.Find("InputX").GetComponent<InputField>();
@@ -206,8 +206,8 @@ public class EditController : MonoBehaviour
         UnityEngine.Object boardProto = Resources.Load(boardPath);
         // Left and top starting offsets for a centred grid: X=8 gives -70*4=-280, and Y=9 gives
         // 60*4=240.
-        float blockX = _boardX % 2 == 0 ? -70 * (_boardX / 2) : -80 * (_boardX / 2);
-        float blockY = _boardY % 2 == 0 ? 50 * (_boardY / 2) : 60 * (_boardY / 2);
+        float blockX = _boardX % 2 == 0 ? -70 * (_boardX / 2) : -BlockSizeX * (_boardX / 2);
+        float blockY = _boardY % 2 == 0 ? 50 * (_boardY / 2) : BlockSizeY * (_boardY / 2);
 
         // All 72 cells are always created; only the first _boardX by _boardY are saved or shown
         // after a resize.
@@ -244,13 +244,13 @@ public class EditController : MonoBehaviour
     /// </summary>
     public void SaveData()
     {
-        string dictionaryPath = string.Format("{0}", Application.streamingAssetsPath);
+        string directoryPath = string.Format("{0}", Application.streamingAssetsPath);
         string fileName = "DefaultData";
         if(!string.IsNullOrEmpty(_inputFileName.text))
         {
             fileName = _inputFileName.text;
         }
-        string filePath = string.Format("{0}/{1}.json", dictionaryPath, fileName);
+        string filePath = string.Format("{0}/{1}.json", directoryPath, fileName);
 
         if(File.Exists(filePath))
         {
@@ -378,13 +378,13 @@ public class EditController : MonoBehaviour
     
     public IEnumerator LoadData()
     {
-        string dictionaryPath = string.Format("{0}", Application.streamingAssetsPath);
+        string directoryPath = string.Format("{0}", Application.streamingAssetsPath);
         string fileName = "DefaultData";
         if(!string.IsNullOrEmpty(_inputFileName.text))
         {
             fileName = _inputFileName.text;
         }
-        string filePath = string.Format("{0}/{1}.json", dictionaryPath, fileName);
+        string filePath = string.Format("{0}/{1}.json", directoryPath, fileName);
         
         if(File.Exists(filePath))
         {
@@ -399,9 +399,9 @@ public class EditController : MonoBehaviour
             }
 
             MinimalJson.JsonObject jsondata = MinimalJson.JsonObject.readFrom (mapData);
-            var boardDatajson = MinimalJson.JsonObject.readFrom(jsondata.get("board_size").ToString());
-            _inputBoardX.text = boardDatajson.get("x").asInt().ToString();
-            _inputBoardY.text = boardDatajson.get("y").asInt().ToString();
+            var boardSizeJson = MinimalJson.JsonObject.readFrom(jsondata.get("board_size").ToString());
+            _inputBoardX.text = boardSizeJson.get("x").asInt().ToString();
+            _inputBoardY.text = boardSizeJson.get("y").asInt().ToString();
             // The board is resized before InitBoard, because InitBoard indexes the data with the
             // newly loaded _boardX and _boardY.
             ChangeBoardSize();
@@ -510,11 +510,8 @@ public class EditController : MonoBehaviour
         _boardX = int.Parse(_inputBoardX.text);
         _boardY = int.Parse(_inputBoardY.text);
 
-        int blockX = 0;
-        int blockY = 0;
-
-        blockX = _boardX % 2 == 0 ? -80 * (_boardX / 2) + 40 : -80 * (_boardX / 2);
-        blockY = _boardY % 2 == 0 ? 60 * (_boardY / 2) - 30 : 60 * (_boardY / 2);
+        int blockX = _boardX % 2 == 0 ? -BlockSizeX * (_boardX / 2) + 40 : -BlockSizeX * (_boardX / 2);
+        int blockY = _boardY % 2 == 0 ? BlockSizeY * (_boardY / 2) - 30 : BlockSizeY * (_boardY / 2);
 
         for(int y = 0; y < 9; ++y)
         {
@@ -557,11 +554,11 @@ public class EditController : MonoBehaviour
                 {
                     // Only the inner board is hidden here, while the parent cell stays active.
                     // SaveData tests the inner board's activeSelf.
-                    boards[x, y].gameObject.SetActive(false);
+                    boards[x, y].SetActive(false);
                 }
                 else
                 {
-                    boards[x, y].gameObject.SetActive(true);
+                    boards[x, y].SetActive(true);
                     boards[x, y].transform.parent.GetComponent<EditBoard>().SetBlockType(blockType);
                     boards[x, y].transform.parent.GetComponent<EditBoard>().SetBoardType(boardType);
                 }
@@ -604,12 +601,12 @@ public class EditController : MonoBehaviour
     {
         if(!string.IsNullOrEmpty(_inputMapIdx.text))
         {
-            int maxMapIdx = int.Parse(_inputMapIdx.text);
+            int mapIdx = int.Parse(_inputMapIdx.text);
             // A global map number is split into pack and stage with 80 stages per pack, so 81
             // gives pack 1, stage 1 and 80 gives pack 0, stage 80.
-            GameData._selectedStageIndex = (maxMapIdx - 1) % 80 + 1;
+            GameData._selectedStageIndex = (mapIdx - 1) % GameData._maxPackStage + 1;
             
-            GameData._selectedPackIndex = (maxMapIdx - 1) / 80;
+            GameData._selectedPackIndex = (mapIdx - 1) / GameData._maxPackStage;
             GameData._isMapEditer = true;
             SceneManager.LoadScene("GameScene");
         }
