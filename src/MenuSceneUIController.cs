@@ -178,7 +178,7 @@ public class MenuSceneUIController : MonoBehaviour {
 		AdmobManager.GetSharedInstance().LoadBandBannerTop();
 		AdmobManager.GetSharedInstance().LoadRectBanner();
 
-		Text _startButtonText = _startButton.transform.Find("Text (1)").GetComponent<Text>();
+		Text startButtonText = _startButton.transform.Find("Text (1)").GetComponent<Text>();
 
 		// Add Callback
 		SetUIByLoadedData();
@@ -257,7 +257,7 @@ public class MenuSceneUIController : MonoBehaviour {
 			Debug.Log("Cheat Button Click");
 
 			if (GameDataManager.GetSharedInstance()._playerStat._chapterClearStateList[StageUIController._sharedInstance._currPageIndex]) {
-				for (int i = 0; i < 80; ++i) {
+				for (int i = 0; i < GameData._maxPackStage; ++i) {
 					GameDataManager.GetSharedInstance().SaveClearStage(StageUIController._sharedInstance._currPageIndex, i, 3);
 				}
 				SceneManager.LoadScene("NewMenuScene");
@@ -455,8 +455,8 @@ public class MenuSceneUIController : MonoBehaviour {
 		Text stageIndexText = _quickStartButton.transform.FindChild("StageIndexText").GetComponent<Text>();
 		stageIndexText.text = (GameData._selectedPackIndex+1) + "-" + GameData._selectedStageIndex;
 
-		Text _startButtonText = _startButton.transform.Find("Text (1)").GetComponent<Text>();
-		_startButtonText.GetComponent<TextLocalizationController>().SetLocalizationStringWithReplace("Title_Pack", "*", (_lastPackageIndex+1).ToString());
+		Text startButtonText = _startButton.transform.Find("Text (1)").GetComponent<Text>();
+		startButtonText.GetComponent<TextLocalizationController>().SetLocalizationStringWithReplace("Title_Pack", "*", (_lastPackageIndex+1).ToString());
 	}
 
 	/**
