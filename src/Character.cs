@@ -38,7 +38,7 @@ public class Character : MonoBehaviour
                 // The gathering effect restarts only once the previous burst has finished and
                 // while the count is at most 20, so it does not restart every block or keep firing
                 // once full.
-                if(!_gatheringFx.GetComponent<ParticleSystem>().IsAlive() && (float)_gaugeSkillCount/20 <= 1)
+                if(!_gatheringFx.GetComponent<ParticleSystem>().IsAlive() && (float)_gaugeSkillCount/MAXSKILLCOUNT <= 1)
                 {
                     // Toggling off then on replays the particle system from the start.
                     _gatheringFx.SetActive(false);
@@ -50,11 +50,11 @@ public class Character : MonoBehaviour
             {
                 // The first block gets an extra 0.025 so the bar is visibly filled. For example,
                 // 1/20 + 0.025 = 0.075 instead of 0.05.
-                _gaugeBar._value = ((float)_gaugeSkillCount)/20 + 0.025f;
+                _gaugeBar._value = ((float)_gaugeSkillCount)/MAXSKILLCOUNT + 0.025f;
             }
             else
             {
-                _gaugeBar._value = (float)_gaugeSkillCount/20;
+                _gaugeBar._value = (float)_gaugeSkillCount/MAXSKILLCOUNT;
             }
         }
     }
