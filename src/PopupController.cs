@@ -26,7 +26,7 @@ public class PopupController : MonoBehaviour
     static PopupController _getItemInstance;
     static PopupController _termsInstance;
     static PopupController _termsCheckInstance;
-    Animation animation_clip;
+    Animation popupAnimation;
     string enter_animationClipName;
     string exit_animationClipName;
     public Vector3 startPos;
@@ -491,7 +491,7 @@ public class PopupController : MonoBehaviour
         }
         
         
-        animation_clip = GetComponent<Animation>();
+        popupAnimation = GetComponent<Animation>();
         enter_animationClipName = "Popup_Appear";
         exit_animationClipName = "Popup_Disappear";
         StartCoroutine(EnterAnimation(0.1f, false, delegate {
@@ -586,7 +586,7 @@ public class PopupController : MonoBehaviour
         
         
         
-        animation_clip = GetComponent<Animation>();
+        popupAnimation = GetComponent<Animation>();
         enter_animationClipName = "Popup_Appear";
         exit_animationClipName = "Popup_Disappear";
         StartCoroutine(EnterAnimation(0.1f, false, delegate {
@@ -646,7 +646,7 @@ public class PopupController : MonoBehaviour
         giftImage.SetNativeSize();
 
 
-        animation_clip = GetComponent<Animation>();
+        popupAnimation = GetComponent<Animation>();
         enter_animationClipName = "Popup_Appear";
         exit_animationClipName = "Popup_Disappear";
         Animation giftEffect = transform.FindChild("Popup/GIFT/Image_Gift").GetComponent<Animation>();
@@ -741,7 +741,7 @@ public class PopupController : MonoBehaviour
 
         transform.Find("Popup/Scroll View/Viewport/Content/Button_"+ localIndex).GetComponent<Button>().interactable = false;
 
-        animation_clip = GetComponent<Animation>();
+        popupAnimation = GetComponent<Animation>();
         enter_animationClipName = "Popup_Appear";
         exit_animationClipName = "Popup_Disappear";
         StartCoroutine(EnterAnimation(0.1f, false, delegate {
@@ -777,7 +777,7 @@ public class PopupController : MonoBehaviour
         currentItemScrollView.StopMovement();
         currentItemScrollView.content.localPosition = new Vector3(0, 0);
         
-        animation_clip = GetComponent<Animation>();
+        popupAnimation = GetComponent<Animation>();
         enter_animationClipName = "Popup_Appear";
         exit_animationClipName = "Popup_Disappear";
         StartCoroutine(EnterAnimation(0.1f, false, delegate {
@@ -828,7 +828,7 @@ public class PopupController : MonoBehaviour
             CloseButton();
         });
 
-        animation_clip = GetComponent<Animation>();
+        popupAnimation = GetComponent<Animation>();
         enter_animationClipName = "Popup_Appear";
         exit_animationClipName = "Popup_Disappear";
         StartCoroutine(EnterAnimation(0.1f, false, delegate {
@@ -887,7 +887,7 @@ public class PopupController : MonoBehaviour
             CloseButton();
         });
 
-        animation_clip = GetComponent<Animation>();
+        popupAnimation = GetComponent<Animation>();
         enter_animationClipName = "Popup_Appear";
         exit_animationClipName = "Popup_Disappear";
         StartCoroutine(EnterAnimation(0.1f, false, delegate {
@@ -1015,7 +1015,7 @@ public class PopupController : MonoBehaviour
             }
         }
 
-        animation_clip = GetComponent<Animation>();
+        popupAnimation = GetComponent<Animation>();
         enter_animationClipName = "Popup_Appear";
         exit_animationClipName = "Popup_Disappear";
         StartCoroutine(EnterAnimation(0.1f, false, delegate {
@@ -1035,7 +1035,7 @@ public class PopupController : MonoBehaviour
             });
         }
         
-        animation_clip = GetComponent<Animation>();
+        popupAnimation = GetComponent<Animation>();
         enter_animationClipName = "Popup_Appear";
         exit_animationClipName = "Popup_Disappear";
         StartCoroutine(EnterAnimation(0.1f, false, delegate {
@@ -1178,7 +1178,7 @@ public class PopupController : MonoBehaviour
             sfx_off_button.gameObject.SetActive(true);
         }
 
-        animation_clip = GetComponent<Animation>();
+        popupAnimation = GetComponent<Animation>();
         enter_animationClipName = "Popup_Appear";
         exit_animationClipName = "Popup_Disappear";
         StartCoroutine(EnterAnimation(0.1f, false, delegate {
@@ -1195,7 +1195,7 @@ public class PopupController : MonoBehaviour
             CloseButton();
         });
         
-        animation_clip = GetComponent<Animation>();
+        popupAnimation = GetComponent<Animation>();
         enter_animationClipName = "Popup_Appear";
         exit_animationClipName = "Popup_Disappear";
         StartCoroutine(EnterAnimation(0.1f, false, delegate {
@@ -1259,7 +1259,7 @@ public class PopupController : MonoBehaviour
         }
         successCallback = SuccessCallback;
 
-        animation_clip = GetComponent<Animation>();
+        popupAnimation = GetComponent<Animation>();
         enter_animationClipName = "Popup_Infoappear";
         exit_animationClipName = "Popup_InfoDisAppear";
         StartCoroutine(EnterAnimation(0));
@@ -1355,7 +1355,7 @@ public class PopupController : MonoBehaviour
             }
         }
 
-        animation_clip = GetComponent<Animation>();
+        popupAnimation = GetComponent<Animation>();
         enter_animationClipName = "Popup_Appear";
         exit_animationClipName = "Popup_Disappear";
         AndroidBackButtonManager.GetSharedInstance().ClearBackButtonEvent();
@@ -1426,7 +1426,7 @@ public class PopupController : MonoBehaviour
             RetryButton();
         });
 
-        animation_clip = GetComponent<Animation>();
+        popupAnimation = GetComponent<Animation>();
         enter_animationClipName = "Popup_Appear";
         exit_animationClipName = "Popup_Disappear";
         StartCoroutine(EnterAnimation(0.1f, false, delegate {
@@ -1517,7 +1517,7 @@ public class PopupController : MonoBehaviour
         Button ads_button = transform.FindChild("Popup/Button_Ads").GetComponent<Button>();
         Button move_item =  transform.FindChild("Popup/Button_BUY").GetComponent<Button>();
 
-        animation_clip = GetComponent<Animation>();
+        popupAnimation = GetComponent<Animation>();
         enter_animationClipName = "Popup_Appear";
         exit_animationClipName = "Popup_Disappear";
         StartCoroutine(EnterAnimation(0.1f, false, delegate {
@@ -1692,7 +1692,7 @@ public class PopupController : MonoBehaviour
             }
         });
 
-        animation_clip = GetComponent<Animation>();
+        popupAnimation = GetComponent<Animation>();
         enter_animationClipName = "Popup_Appear";
         exit_animationClipName = "Popup_Disappear";
         StartCoroutine(EnterAnimation(0.1f, false, delegate {
@@ -1742,7 +1742,7 @@ public class PopupController : MonoBehaviour
         transform.FindChild("Popup/Text (1)").GetComponent<Text>().text = (GameData._selectedPackIndex + 1) + "-" + GameData._selectedStageIndex;
 
         AudioManager.GetSharedInstance().PauseBGM();
-        animation_clip = GetComponent<Animation>();
+        popupAnimation = GetComponent<Animation>();
         enter_animationClipName = "Popup_Appear";
         exit_animationClipName = "Popup_Disappear";
         StartCoroutine(EnterAnimation(0.1f, true, delegate {
@@ -1781,7 +1781,7 @@ public class PopupController : MonoBehaviour
 
         resetCallback = ResetCallback;
 
-        animation_clip = GetComponent<Animation>();
+        popupAnimation = GetComponent<Animation>();
         enter_animationClipName = "Popup_Appear";
         exit_animationClipName = "Popup_Disappear";
         StartCoroutine(EnterAnimation(0.1f, false, delegate {
@@ -1910,13 +1910,13 @@ public class PopupController : MonoBehaviour
 
     IEnumerator EnterAnimation(float delay, bool isPause = false, VoidCallback enterEndCallback = null) 
     {
-        animation_clip.Stop();
+        popupAnimation.Stop();
         yield return new WaitForSeconds(delay);
         AudioManager.GetSharedInstance().PlaySimpleSound("Sounds/SFX/BAP_UI_Popup");
         this.transform.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
-        animation_clip.clip = animation_clip.GetClip(enter_animationClipName);
-        animation_clip.Play();
-        yield return new WaitForSeconds(animation_clip.clip.length);
+        popupAnimation.clip = popupAnimation.GetClip(enter_animationClipName);
+        popupAnimation.Play();
+        yield return new WaitForSeconds(popupAnimation.clip.length);
         if (isPause && !isClicked) {
             Time.timeScale = 0;
             BoardController.GetInstance().matchingGuideFx.SetActive(false);
@@ -1928,10 +1928,10 @@ public class PopupController : MonoBehaviour
 
     IEnumerator ExitAnimation(float delay)
     {
-        animation_clip.Stop();
+        popupAnimation.Stop();
         yield return new WaitForSeconds(delay);
-        animation_clip.clip = animation_clip.GetClip(exit_animationClipName);
-        animation_clip.Play();
+        popupAnimation.clip = popupAnimation.GetClip(exit_animationClipName);
+        popupAnimation.Play();
     }
 
     IEnumerator DelayCallback(float delayTime, VoidCallback callback) 
