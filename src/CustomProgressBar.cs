@@ -70,9 +70,9 @@ public class CustomProgressBar : MonoBehaviour
     {
         if (_imageFull.fillAmount < _value)
         {
-            float fValue = _imageFull.fillAmount + 0.01f;
+            float nextFill = _imageFull.fillAmount + 0.01f;
             // The image's fill stops at 1, so a target above 1 is reached once the fill gets there.
-            if (fValue >= _value || fValue >= 1)
+            if (nextFill >= _value || nextFill >= 1)
             {
                 _imageFull.fillAmount = _value;
                 // Reaching full turns on the glow image and clamps _value to 1, so a target set

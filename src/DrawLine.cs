@@ -45,18 +45,18 @@ public class DrawLine :MonoBehaviour
     {
         deltaValue = delta;
         deltaValue = deltaValue < 0 ? deltaValue - 30 : deltaValue + 30;
-        float val = deltaValue < 0 ? 15 : -15;
+        float centerOffset = deltaValue < 0 ? 15 : -15;
 
         if (isDirX)
         {
-            posX = (deltaValue) * 0.5f + val;
+            posX = (deltaValue) * 0.5f + centerOffset;
             width = Mathf.Abs(deltaValue);
             posY = _position.y;
             height = _size.y;
         }
         else
         {
-            posY = deltaValue * 0.5f + val;
+            posY = deltaValue * 0.5f + centerOffset;
             height = Mathf.Abs(deltaValue);
             posX = _position.x;
             width = _size.x;
@@ -82,18 +82,18 @@ public class DrawLine :MonoBehaviour
     {
         delta = delta < 0 ? delta - 30 : delta + 30;
         float estX, estY, estWidth, estHeight;
-        float val = delta < 0 ? 15 : -15;
+        float centerOffset = delta < 0 ? 15 : -15;
 
         if(isDirX)
         {
-            estX = delta / 2 + val;
+            estX = delta / 2 + centerOffset;
             estWidth = Mathf.Abs(delta);
             estY = _position.y;
             estHeight = _size.y;
         }
         else
         {
-            estY = delta / 2 + val;
+            estY = delta / 2 + centerOffset;
             estHeight = Mathf.Abs(delta);
             estX = _position.x;
             estWidth = _size.x;

@@ -26,9 +26,9 @@ public class GooglePlayServiceManager : MonoBehaviour
     {
         if (_sharedInstance == null)
         {
-            var googlePlayServiceManager = new GameObject("GooglePlayServiceManager");
-            _sharedInstance = googlePlayServiceManager.AddComponent<GooglePlayServiceManager>();
-            DontDestroyOnLoad(googlePlayServiceManager);
+            var googlePlayServiceManagerGameObject = new GameObject("GooglePlayServiceManager");
+            _sharedInstance = googlePlayServiceManagerGameObject.AddComponent<GooglePlayServiceManager>();
+            DontDestroyOnLoad(googlePlayServiceManagerGameObject);
         }
 
         return _sharedInstance;

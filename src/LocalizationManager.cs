@@ -58,9 +58,9 @@ public class LocalizationManager : MonoBehaviour {
 		}
 	}
 
-	public void LoadLocalFont(int localCode)
+	public void LoadLocalFont(int localIndex)
 	{
-		switch(localCode)
+		switch(localIndex)
 		{
 		case 0://ENG
 			_currFont = Resources.Load<Font>("Font/RockoUltraFLF");
