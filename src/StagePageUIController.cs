@@ -20,7 +20,7 @@ public class StagePageUIController : MonoBehaviour
 	private float _spaceY;
 
 	private int _chapterIndex;
-	private int _column;
+	private int _rowCount;
 
 	private enum StageButtonState
 	{
@@ -88,7 +88,7 @@ public class StagePageUIController : MonoBehaviour
 		Vector2 btnSize = MenuSceneManager._buttonSize;
 		// Number of stage rows in the chapter; integer division drops a partial last row, e.g. 80
 		// stages with 5 per row gives 16.
-		_column = chapterStageCount / MenuSceneManager._rowStageCount;
+		_rowCount = chapterStageCount / MenuSceneManager._rowStageCount;
 
 		// Centres the row: with 5 buttons per row the first sits two button-plus-border widths
 		// left of centre.
@@ -302,9 +302,9 @@ public class StagePageUIController : MonoBehaviour
 				{
 					// Each anchor keeps its name and position after scrolling, so its row number is
 					// read back from its name, skipping the six characters of "Anchor".
-					GameObject newObj = ((Transform)_stageButtonAnchorList[r]).transform.FindChild("StageButton" + col).gameObject;
+					GameObject buttonObj = _stageButtonAnchorList[r].FindChild("StageButton" + col).gameObject;
 					int stageButtonIndex = col + int.Parse(_stageButtonAnchorList[r].name.Substring(6)) * MenuSceneManager._rowStageCount;
-					SetButtonState(newObj.GetComponent<Button>(), stageButtonIndex);
+					SetButtonState(buttonObj.GetComponent<Button>(), stageButtonIndex);
 				}
 			}
 			
@@ -322,8 +322,9 @@ public class StagePageUIController : MonoBehaviour
     
     private void StageButtonClickEvent(StageButtonController bt)
     {
-		// The 80 here and in SetButtonState is the per-chapter stride of the global stage number.
-		Debug.Log("Stage Button Click : " + (_chapterIndex * 80 + (bt._stageIndex + 1)));
+		// _maxPackStage here and in SetButtonState is the per-chapter stride of the global stage
+		// number.
+		Debug.Log("Stage Button Click : " + (_chapterIndex * GameData._maxPackStage + (bt._stageIndex + 1)));
     
     	AudioManager.GetSharedInstance().PlaySimpleSound("Sounds/UI_button", 0.85f);
 
@@ -360,7 +361,7 @@ public class StagePageUIController : MonoBehaviour
    		
     	// The mission data value indexes the sprite array directly, so it must stay within the
     	// array's range.
-    	int mainMissionState = GameDataManager.GetSharedInstance().GetMainMissionData(_chapterIndex * 80 + stageIndex) ;
+    	int mainMissionState = GameDataManager.GetSharedInstance().GetMainMissionData(_chapterIndex * GameData._maxPackStage + stageIndex) ;
     	Image mainMission = bt.transform.FindChild ("MainMission/Image").GetComponent<Image>();
     	mainMission.sprite = StageUIController._sharedInstance.spriteSwap.mainMissionSprite [mainMissionState];
     	mainMission.SetNativeSize ();
@@ -448,7 +449,7 @@ public class StagePageUIController : MonoBehaviour
                 int lastAnchorIndex = int.Parse(lastAnchor.name.Substring(6));
 
     			// Stops at the last full row, so nothing is placed past the chapter's end.
-    			if(lastAnchorIndex + 1 < _column)
+    			if(lastAnchorIndex + 1 < _rowCount)
     			{
 					firstAnchor.name = "Anchor" + (lastAnchorIndex + 1);
 
@@ -513,7 +514,7 @@ public class StagePageUIController : MonoBehaviour
 			int firstAnchorIndex = int.Parse(firstAnchor.name.Substring(6));
 			int lastAnchorIndex = int.Parse(lastAnchor.name.Substring(6));
 			
-			if(lastAnchorIndex + 1 < _column)
+			if(lastAnchorIndex + 1 < _rowCount)
 			{
 				firstAnchor.name = "Anchor" + (lastAnchorIndex + 1);
 				

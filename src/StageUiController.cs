@@ -63,12 +63,12 @@ public class StageUIController : MonoBehaviour {
 			else
 				GameObject.Find("PackUI/PageControl/Image_Pack" + (i + 1)).GetComponent<Image>().sprite = _sharedInstance.spriteSwap.pagecontrolSprite[1];
 		}
-		int num = 0;
+		int starCount = 0;
 		for (int i = 0; i < GameDataManager.GetSharedInstance()._playerStat._stageStarStateList[_currPageIndex].Count; i++) {
-			num += GameDataManager.GetSharedInstance()._playerStat._stageStarStateList[_currPageIndex][i];
+			starCount += GameDataManager.GetSharedInstance()._playerStat._stageStarStateList[_currPageIndex][i];
 		}
 		// The total after the slash is fixed at 240 for every pack.
-		_starText.text = num + "/" + 240;
+		_starText.text = starCount + "/" + 240;
 		// packThemeSprite needs one entry for each pack index.
 		GameObject.Find("PackUI/Theme_Artwork_0").GetComponent<Image>().sprite = GameObject.Find("PackUI/Theme_Artwork_0").GetComponent<SpriteSwap>().packThemeSprite[index];
 	}
@@ -116,11 +116,12 @@ public class StageUIController : MonoBehaviour {
 		for (int packIdx = 0; packIdx < MenuSceneManager._chapterStageCount.Length; packIdx++)
 			//anchor에 들어가 있는 모든 패이지의 UI를 갱신함
 		{
-			// Every page except the target may scroll, and with -1 no page may.
-			bool isAllowScroll = (targetPackIdx == packIdx)? false: true;
+			// Every page except the target refreshes only its pack UI, and with -1 every page
+			// refreshes fully.
+			bool isOnlyRefreshPackUI = (targetPackIdx == packIdx)? false: true;
 			if(targetPackIdx == -1)
-				isAllowScroll = false;
-			_chapterScrollRect[packIdx].gameObject.GetComponent<StagePageUIController>().RefreshUI(packIdx, isAllowScroll);
+				isOnlyRefreshPackUI = false;
+			_chapterScrollRect[packIdx].gameObject.GetComponent<StagePageUIController>().RefreshUI(packIdx, isOnlyRefreshPackUI);
 		}
 	}
 	#endregion
@@ -143,7 +144,7 @@ public class StageUIController : MonoBehaviour {
 					// Rows hold five stages and the row of the last stage counts from 1. An index
 					// of 17 gives row 4, so the content shifts up one button-plus-border row and
 					// RepositionScrollItem gets 0.
-					int unclearRowIdx = GameDataManager.GetSharedInstance().GetLastStageIdxByPackIdx(orderPackIdx) / 5;
+					int unclearRowIdx = GameDataManager.GetSharedInstance().GetLastStageIdxByPackIdx(orderPackIdx) / MenuSceneManager._rowStageCount;
 					unclearRowIdx++;
 					if (unclearRowIdx > 3) { //최대 표시 가능한 줄 개수(3) 이상일 때 스크롤 이동 필요
 						GameObject.Find("StageSelectScrollView" + orderPackIdx + "/Viewport/Content").transform.localPosition
