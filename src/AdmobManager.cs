@@ -61,8 +61,8 @@ public class AdmobManager : MonoBehaviour {
 	/// Unity passes true here when the app regains focus. Each return pauses play and may offer a
 	/// full-screen ad, unless the focus change came from one of our own ads closing.
 	/// </summary>
-	private void OnApplicationFocus(bool pauseStatus) {
-		if (pauseStatus)  {
+	private void OnApplicationFocus(bool hasFocus) {
+		if (hasFocus)  {
 			//엡이 백그라운드에서 돌아옴
 			Debug.Log("Your app is NO LONGER in the background");
 

@@ -307,8 +307,8 @@ public class Board : MonoBehaviour {
 		Vector3 startPos = this.transform.localPosition;
 		Vector3 endPos = panel.transform.parent.InverseTransformPoint (StageManager.GetInstance ().MissionObjectPos(PublicEnums.MISSIONTYPE.Ice));
 		easeTween.enabled = true;
-		float delay = UnityEngine.Random.Range (0.5f, 1f);
-		easeTween.SetAnimatioDuration (delay);
+		float duration = UnityEngine.Random.Range (0.5f, 1f);
+		easeTween.SetAnimatioDuration (duration);
 		easeTween.ChangeSetState (true);
 		easeTween.animationParts.EndState = UITween.AnimationParts.EndTweenClose.DEACTIVATE;
 		easeTween.SetAnimationPosition (endPos, startPos, null, null);
@@ -316,7 +316,7 @@ public class Board : MonoBehaviour {
 
 		panel.transform.SetAsLastSibling();
 
-		StageManager.GetInstance ().ActiveMissionAnimation (PublicEnums.MISSIONTYPE.Ice, delay);
+		StageManager.GetInstance ().ActiveMissionAnimation (PublicEnums.MISSIONTYPE.Ice, duration);
 	}
 
 	public void RefreshNightSky(int roundingIdx, float degree)
@@ -377,8 +377,7 @@ public class Board : MonoBehaviour {
 	}
 
 	public Block ReturnBlock() {
-		Block block = this._block;
-		return block;
+		return this._block;
 	}
 
 	public void SetBlockNull()

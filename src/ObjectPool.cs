@@ -155,10 +155,10 @@ public class ObjectPool : MonoBehaviour {
 					// falls through to a normal random type and the queued box waits.
 					if(currentBoxCount < MAXBOX) {
 						PublicEnums.BLOCKTYPE limitedBlockType = (PublicEnums.BLOCKTYPE)(int)dropBoxs[0][1].x;
-						int IsMoveClearCondition = (int)dropBoxs[0][1].y;
+						int orderCount = (int)dropBoxs[0][1].y;
 
 						go.GetComponent<Block>().SetColorType(PublicEnums.BLOCKTYPE.Box);
-						go.GetComponent<Block>().InitBoxType(limitedBlockType, IsMoveClearCondition);
+						go.GetComponent<Block>().InitBoxType(limitedBlockType, orderCount);
 						// Index 0 of each section holds (min, max), so boxes are consumed from
 						// index 1; when only the header remains the whole section is dropped and
 						// the next one becomes current.
@@ -214,11 +214,10 @@ public class ObjectPool : MonoBehaviour {
 			EffectManager.GetInstance().ActiveCartPopFx(blockCS.GetPosition());
 		}
 		if(onAnimation && StageManager.GetInstance().IsMissionType(blockCS.GetMissionType())) {
-			Vector3 pos = obj.transform.parent.InverseTransformPoint(StageManager.GetInstance().MissionObjectPos(blockCS.GetMissionType()));
+			Vector3 endPos = obj.transform.parent.InverseTransformPoint(StageManager.GetInstance().MissionObjectPos(blockCS.GetMissionType()));
 			EasyTween et = obj.GetComponent<EasyTween>();
 			et.enabled = true;
 			Vector3 startPos = obj.transform.localPosition;
-			Vector3 endPos = pos;
 			float time = UnityEngine.Random.Range(0.5f, 1.0f);
 			if(blockCS.GetMissionType() == PublicEnums.MISSIONTYPE.Cart) {
 				StageManager.GetInstance().ActiveMissionAnimation(blockCS.GetMissionType(), 1.6f);

@@ -18,19 +18,19 @@ public class SnapScrollRectController : MonoBehaviour, IBeginDragHandler, IEndDr
 
         // The listener fires on every scroll change; comparing against the last normalized y tells
         // the page which way to recycle rows.
-        _scrollRect.onValueChanged.AddListener((delta) =>
+        _scrollRect.onValueChanged.AddListener((normalizedPos) =>
         {
-            if(delta.y < _oldScrollPos)
+            if(normalizedPos.y < _oldScrollPos)
             {
-                Debug.Log("Scroll Value : " + (delta.y - _oldScrollPos));
+                Debug.Log("Scroll Value : " + (normalizedPos.y - _oldScrollPos));
                 GetComponent<StagePageUIController>().UpdateScrollItem(false);
             }
-            else if(delta.y > _oldScrollPos)
+            else if(normalizedPos.y > _oldScrollPos)
             {
-                Debug.Log("Scroll Value : " + (delta.y - _oldScrollPos));
+                Debug.Log("Scroll Value : " + (normalizedPos.y - _oldScrollPos));
                 GetComponent<StagePageUIController>().UpdateScrollItem(true);
             }
-            _oldScrollPos = delta.y;
+            _oldScrollPos = normalizedPos.y;
         });
 	}
     public void OnBeginDrag(PointerEventData eventData)
