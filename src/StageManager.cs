@@ -256,16 +256,9 @@ public class StageManager : MonoBehaviour
 
     void RepositionTopUIIsLoaded()
     {
-        if(isRepositionTopUI)
-        {
-            return;
-        }
-        var TopUI = GameObject.Find("TopUI");
-        TopUI.transform.localPosition += new Vector3(0, 93.0f);
-        // This runs once per scene, guarded by isRepositionTopUI, so the 93-unit shift is never
+        // ResetTopUIPosition is guarded by isRepositionTopUI, so the 93-unit shift is never
         // applied twice.
-        isRepositionTopUI = true;
-        GameObject.Find("AdImage").SetActive(false);
+        ResetTopUIPosition();
     }
 
     public void ResetTopUIPosition()
